@@ -56,10 +56,10 @@ namespace ZenveZa
         /// CascadeOperation.All means inserting, reading or deleting with children also handles the
         /// carrier and its vehicles.
         /// </summary>
-        [OneToOne(CascadeOperations = ZenveZa.All)]
+        [OneToOne(CascadeOperations = CascadeOperation.All)]
         public CarrierInfoTable CarrierInfo { get; set; }
 
-        [OneToMany(CascadeOperations = ZenveZa.All)]
+        [OneToMany(CascadeOperations = CascadeOperation.All)]
         public List<VehicleInfoTable> VehicleInfo { get; set; }
 
     }

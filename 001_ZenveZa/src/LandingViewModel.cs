@@ -147,7 +147,7 @@ namespace ZenveZa
         {
             get
             {
-                string key = InspectionState == (int)InspectionStateEnum.PickupInspection ? "Landing_Label_PickupTitle" : "Landing_Label_DeliveryTitle";
+                string key = InspectionState == (int)InspectionTypes.Pickup ? "Landing_Label_PickupTitle" : "Landing_Label_DeliveryTitle";
                 BaseScreenTitle = key;
                 return BaseScreenTitle;
             }
@@ -215,7 +215,7 @@ namespace ZenveZa
         {
             get
             {
-                string prefixOrderName = InspectionState == (int)InspectionStateEnum.PickupInspection ? this["OrderList_Label_PickupText"] : this["OrderList_Label_DeliveryText"];
+                string prefixOrderName = InspectionState == (int)InspectionTypes.Pickup ? this["OrderList_Label_PickupText"] : this["OrderList_Label_DeliveryText"];
                 var combineOrderName = $"{prefixOrderName} - {_inspectionModel.OrderId}";
                 return _inspectionModel.FullOrderName = combineOrderName;
             }
@@ -261,7 +261,7 @@ namespace ZenveZa
         public void DoPickupInspectionCommand()
         {
             OrderId = "";
-            InspectionState = (int)InspectionStateEnum.PickupInspection;
+            InspectionState = (int)InspectionTypes.Pickup;
             RaisePropertyChanged(TextScreenTitle);
         }
 
@@ -278,7 +278,7 @@ namespace ZenveZa
         public void DoDeliveryInspectionCommand()
         {
             OrderId = "";
-            InspectionState = (int)InspectionStateEnum.DeliveryInspection;
+            InspectionState = (int)InspectionTypes.Delivery;
             RaisePropertyChanged(TextScreenTitle);
             // The order list loads only on the first switch to delivery while the list is empty;
             // IsScreenOn keeps a second tap from starting a second load before
@@ -378,7 +378,7 @@ namespace ZenveZa
                     // A pickup never reuses an existing id, and neither does a submitted or
                     // printed order: each gets a numbered copy. Any other existing delivery goes
                     // on with the stored record as the pending one.
-                    if (InspectionState == (int)InspectionStateEnum.PickupInspection || CurrOrderStatus == (int)OrderStatusEnum.Submitted || CurrOrderStatus == (int)OrderStatusEnum.Print)
+                    if (InspectionState == (int)InspectionTypes.Pickup || CurrOrderStatus == (int)InspectionStatus.Delivery || CurrOrderStatus == (int)InspectionStatus.Complete)
                     {
                         // The OrderId setter writes the new id into _inspectionModel before
                         // InsertInspectionDetail reads it.
@@ -481,22 +481,22 @@ namespace ZenveZa
 
         /// <summary>
         /// Chooses where the user goes next and sets the status of the model that is passed on. A
-        /// pickup is NotSubmitted. A pending pickup that has carrier and vehicle info goes on as a
-        /// Draft. Anything else is Submitted.
+        /// pickup is Pickup. A pending pickup that has carrier and vehicle info goes on as
+        /// PendingDelivery. Anything else is a delivery-only order (Delivery).
         /// </summary>
         public async Task InsertInspectionDetail(int currOrderStatus)
         {
             INavigationParameter navigationParameter = Mvx.IoCProvider.Resolve<INavigationParameter>();
             IsScreenOn = false;
-            if (_inspectionModel.InspectionState == (int)InspectionStateEnum.PickupInspection) // adding pickup report
+            if (_inspectionModel.InspectionState == (int)InspectionTypes.Pickup) // adding pickup report
             {
-                _inspectionModel.OrderStatus = (int)OrderStatusEnum.NotSubmitted;
+                _inspectionModel.OrderStatus = (int)InspectionStatus.Pickup;
                 navigationParameter.Parameter = _inspectionModel;
                 await NavigateUserOnToVehicleListViewModel();
             }
             else if (_pendingInspModel != null && _pendingInspModel.CarrierInfo != null && _pendingInspModel.VehicleInfo != null)// adding exception report to pending pickup inspection
             {
-                _pendingInspModel.OrderStatus = (int)OrderStatusEnum.Draft;
+                _pendingInspModel.OrderStatus = (int)InspectionStatus.PendingDelivery;
                 _inspectionModel = _pendingInspModel;
                 navigationParameter.Parameter = _inspectionModel;
                 // With one vehicle or none, the vehicle list is skipped and the photo screen opens
@@ -512,7 +512,7 @@ namespace ZenveZa
             }            
             else
             {
-                _inspectionModel.OrderStatus = (int)OrderStatusEnum.Submitted;
+                _inspectionModel.OrderStatus = (int)InspectionStatus.Delivery;
 
                 navigationParameter.Parameter = _inspectionModel;
                 await NavigateUserOnToVehicleListViewModel();
@@ -558,7 +558,7 @@ namespace ZenveZa
             SACCommonUtility.Instance.ShowProgressBar("Common_Progress_Message");
             // Only pickup inspections are listed. Rows with SaveAsDraftStatus 1 are left out
             // below.
-            ObservableCollection<InspectionsTable> tableOrders = new ObservableCollection<InspectionsTable>((await SACTableManipulations.Instance.GetAllData<InspectionsTable>()).Where(i => (i as InspectionsTable).InspectionState == (int)InspectionStateEnum.PickupInspection).ToList());
+            ObservableCollection<InspectionsTable> tableOrders = new ObservableCollection<InspectionsTable>((await SACTableManipulations.Instance.GetAllData<InspectionsTable>()).Where(i => (i as InspectionsTable).InspectionState == (int)InspectionTypes.Pickup).ToList());
 
             if (tableOrders != null && tableOrders.Count > 0)
             {

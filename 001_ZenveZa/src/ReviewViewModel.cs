@@ -11,9 +11,6 @@ using System.Threading.Tasks;
 using Xamarin.Essentials;
 using ZenveZa.Helpers;
 using MvvmCross.Plugin.Messenger;
-using ZenveZa.SimpleModels;
-using ZenveZa.Common;
-using ZenveZa.Extension;
 
 namespace ZenveZa
 {

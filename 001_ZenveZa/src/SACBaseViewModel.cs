@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Runtime.CompilerServices;
 using System.Linq.Expressions;
-using ZenveZa.Resources.Strings;
 using MvvmCross.ViewModels;
 using MvvmCross;
 using MvvmCross.Navigation;
@@ -16,8 +15,6 @@ using Plugin.Media.Abstractions;
 using ZenveZa.ViewModels;
 using Xamarin.Essentials;
 using ZenveZa.Helpers;
-using ZenveZa.SimpleModels;
-using ZenveZa.Common;
 using SQLiteNetExtensions.Extensions;
 using SQLite;
 using System.Resources;
@@ -82,6 +79,16 @@ namespace ZenveZa
 
         public virtual void RefereshScreenAsViewAppeared()
         {
+        }
+
+        /// <summary>
+        /// Awaitable form of RefereshScreenAsViewAppeared for screens whose refresh must finish
+        /// before the view redraws; by default it runs the synchronous refresh.
+        /// </summary>
+        public virtual Task RefereshScreenAsViewAppearedAsync()
+        {
+            RefereshScreenAsViewAppeared();
+            return Task.CompletedTask;
         }
 
         public virtual void InitializeLandingData()

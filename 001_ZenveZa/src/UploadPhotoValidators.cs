@@ -16,9 +16,10 @@ namespace ZenveZa
         /// <param name="_allInspectionPhotosModel">All inspection photos model.</param>
         public bool Validate(ObservableCollection<InspectionPhotosViewModel> _allInspectionPhotosModel)
         {
-            // Any single cell without a photo fails. An empty collection passes.
+            // Any photo cell without a photo fails; note cells hold no photo and are skipped. An
+            // empty collection passes.
             if ((from i in _allInspectionPhotosModel
-                    where string.IsNullOrEmpty(i.FilePath) && i.CellType != CELLTYPE.SPACE
+                    where string.IsNullOrEmpty(i.FilePath) && i.CellType != (int)CellType.Note
                     select i).ToList().Count > 0)
             {
                 ErrorMessage = "Validator_Upload_EmptyPhotoLocation";

@@ -76,7 +76,7 @@ namespace ZenveZa
             if (navigation.Parameter != null && (navigation.Parameter is InspectionsTable))
             {
                 _inspectionModel = navigation.Parameter as InspectionsTable;
-                _inspectionModel.InspectionState = (int)EnumInspectionFlow.SelectStepInspection;
+                _inspectionModel.InspectionState = (int)InspectionTypes.Pickup;
                 OrderStatus = _inspectionModel.OrderStatus;
                 // A new, non-edit inspection starts with an empty photo list on the last vehicle.
                 // In every other case the photos of VehicleInfo[EditItemId] are loaded, so
@@ -828,7 +828,7 @@ namespace ZenveZa
         /// </summary>
         public void DoSaveAsDriftCommand()
         {
-            _inspectionModel.SaveAsDraftStatus = (int)SaveAsDraft.Clicked;
+            _inspectionModel.SaveAsDraftStatus = (int)DraftStatus.SaveAsDraft;
             if (_inspectionModel.IsEditMode == "true")
             {
                 _inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos.Clear();
@@ -864,7 +864,7 @@ namespace ZenveZa
         /// </summary>
         public void GoBack()
         {
-            if (_inspectionModel.SaveAsDraftStatus == (int)SaveAsDraft.Clicked)
+            if (_inspectionModel.SaveAsDraftStatus == (int)DraftStatus.SaveAsDraft)
             {
                 RemoveNavigationMessage();
                 navigationSVC.Close(this);

@@ -22,7 +22,7 @@ namespace ZenveZa
         /// <summary>
         /// Loaded and cascaded through InspectionPhotosTable.VehicleId.
         /// </summary>
-        [OneToMany(CascadeOperations = ZenveZa.All)]
+        [OneToMany(CascadeOperations = CascadeOperation.All)]
         public List<InspectionPhotosTable> InspectionPhotos { get; set; }
 
         public string FullVehicleName { get; set; }

@@ -6,8 +6,6 @@ using Android.Widget;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding.Views;
 using MvvmCross.Platforms.Android.Views;
-using Velnelin.Core.Mobile.Models;
-using ZenveZa.Constants;
 using ZenveZa.Droid.Views.CustomView;
 using ZenveZa.ViewModels;
 

@@ -6,8 +6,8 @@ using Android.Runtime;
 using Android.Views;
 using Android.Views.InputMethods;
 using Java.Sql;
-using ZenveZa.Constants;
 using ZenveZa.Droid.Views.CustomView;
+using ZenveZa.ViewModels;
 using Xamarin.Essentials;
 
 namespace ZenveZa.Droid.Views
@@ -54,7 +54,7 @@ namespace ZenveZa.Droid.Views
         /// </summary>
         private void DeliverySelection(object? sender, EventArgs e)
         {
-            if (ViewModel.OrderStatus == (int)OrderStatusConstants.DeliveryReadyOrIntransit)
+            if (ViewModel.OrderStatus == (int)InspectionStatus.PendingDelivery)
             {
                 var curr = DateTime.Today;
                 dateDialog = new DatePickerDialog(this, HandleDeliveryDateSet, curr.Year,

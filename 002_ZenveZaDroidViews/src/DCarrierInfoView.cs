@@ -6,7 +6,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Views.InputMethods;
 using Java.Sql;
-using ZenveZa.Constants;
 using ZenveZa.Droid.Views.CustomView;
 using ZenveZa.ViewModels;
 

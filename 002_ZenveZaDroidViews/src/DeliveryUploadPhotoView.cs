@@ -13,9 +13,7 @@ using AndroidX.Lifecycle;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding.Views;
 using MvvmCross.Platforms.Android.Views;
-using Velnelin.Core.Mobile.Models;
 using Velnelin.Droid.Converter;
-using ZenveZa.Constants;
 using ZenveZa.Droid.Views.CustomView;
 
 
@@ -55,7 +53,7 @@ namespace ZenveZa.Droid.Views
             txt_Stage = FindViewById<CustomTextView>(Resource.Id.txt_Stage);
             txt_Stage2 = FindViewById<CustomTextView>(Resource.Id.txt_Stage_2);
             // The stage badges show which of the two steps is active, based on the order status.
-            if (ViewModel.OrderStatus == (int)OrderStatusConstants.DeliveryReadyOrIntransit)
+            if (ViewModel.OrderStatus == (int)InspectionStatus.PendingDelivery)
             {
                 txt_Stage.SetBackgroundResource(Resource.Drawable.roundcorner_green);
                 txt_Stage2.SetBackgroundResource(Resource.Drawable.roundcorner_gray);
@@ -152,7 +150,7 @@ namespace ZenveZa.Droid.Views
         /// </summary>
         private void ShowPhotoClickAction(int position)
         {
-            var selectedPhotoModel = ViewModel.AllInspectionPhotosModel.Where(i => i.LocationType == position && (i.CellType == (int)InspectionPhotoCellType.Photo || i.CellType == (int)InspectionPhotoCellType.DamagePhoto)).FirstOrDefault();
+            var selectedPhotoModel = ViewModel.AllInspectionPhotosModel.Where(i => i.LocationType == position && (i.CellType == (int)CellType.Photo || i.CellType == (int)CellType.AdditionalPhoto)).FirstOrDefault();
             if (selectedPhotoModel != null)
             {
                 // An existing file offers remove or retake; an empty path starts capture for that
@@ -194,7 +192,7 @@ namespace ZenveZa.Droid.Views
                     // Subtracting 1 maps a note cell onto the same location type as the photo
                     // before it.
                     int currNotePosition = ((position - 1 - 23) / 2) + Enum.GetValues(typeof(EnumLocationTypes)).Length;
-                    var selectedPhotoModel = ViewModel.AllInspectionPhotosModel.Where(i => i.LocationType == currNotePosition && i.CellType == (int)InspectionPhotoCellType.Notes).FirstOrDefault();
+                    var selectedPhotoModel = ViewModel.AllInspectionPhotosModel.Where(i => i.LocationType == currNotePosition && i.CellType == (int)CellType.Note).FirstOrDefault();
                     if (selectedPhotoModel != null)
                     {
                         ViewModel.ShowNoteCommand.Execute(selectedPhotoModel.LocationType);
@@ -212,7 +210,7 @@ namespace ZenveZa.Droid.Views
                 else
                 {
                     int currNotePosition = ((position - 1 - 23) / 2) + Enum.GetValues(typeof(EnumLocationTypes)).Length + 1;
-                    var selectedPhotoModel = ViewModel.AllInspectionPhotosModel.Where(i => i.LocationType == currNotePosition && i.CellType == (int)InspectionPhotoCellType.Notes).FirstOrDefault();
+                    var selectedPhotoModel = ViewModel.AllInspectionPhotosModel.Where(i => i.LocationType == currNotePosition && i.CellType == (int)CellType.Note).FirstOrDefault();
                     if (selectedPhotoModel != null)
                     {
                         ViewModel.ShowNoteCommand.Execute(selectedPhotoModel.LocationType);

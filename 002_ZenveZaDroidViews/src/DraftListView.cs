@@ -4,7 +4,6 @@ using Android.Content.PM;
 using ZenveZa.ViewModels;
 using Android.Widget;
 using Android.Graphics;
-using ZenveZa.Constants;
 using Android.Views;
 using Android.Content;
 

@@ -7,7 +7,6 @@ using MvvmCross.Binding.BindingContext;
 using Android.Content;
 using Android.Graphics;
 using Android.Views;
-using ZenveZa.Utility;
 using ZenveZa.Droid.Views.CustomView;
 using Velnelin.Droid.Converter;
 using Acr.UserDialogs;

@@ -131,7 +131,7 @@ namespace ZenveZa.Droid.Views
     {
         public override void OnEndPage(PdfWriter writer, Document doc)
         {
-            Font font = FontFactory.GetFont("Verdana", 14, Font.BOLD, Color.BLACK);
+            Font font = FontFactory.GetFont("Verdana", 14, Font.BOLD, BaseColor.Black);
             Paragraph footer = new Paragraph("Page " + doc.PageNumber.ToString(), font);
             footer.Alignment = Element.ALIGN_CENTER;
 

@@ -182,7 +182,7 @@ namespace ZenveZa.Droid.Views
                 // note.
                 int currNotePosition = ((position - 1 - 11) / 2) + totalPositions + 1;
 
-                var noteModel = ViewModel.AllInspectionPhotosModel.Where(i => i.LocationType == currNotePosition && i.CellType == (int)ImageCellTypes.Text).FirstOrDefault();
+                var noteModel = ViewModel.AllInspectionPhotosModel.Where(i => i.LocationType == currNotePosition && i.CellType == (int)CellType.Note).FirstOrDefault();
                 if (noteModel != null)
                     ViewModel.ShowNoteCommand.Execute(noteModel.LocationType);
             }
@@ -197,7 +197,7 @@ namespace ZenveZa.Droid.Views
         async void ShowPhotoClickAction(int position)
         {
             var existPhotoModel = ViewModel.AllInspectionPhotosModel.Where(i => i.LocationType == position
-                && (i.CellType == (int)ImageCellTypes.Image || i.CellType == (int)ImageCellTypes.Exterior)).FirstOrDefault();
+                && (i.CellType == (int)CellType.Photo || i.CellType == (int)CellType.AdditionalPhoto)).FirstOrDefault();
 
             if (existPhotoModel != null)
             {

@@ -14,9 +14,7 @@ using MvvmCross.Platforms.Android;
 using MvvmCross.Platforms.Android.Views;
 using MvvmCross.ViewModels;
 
-using ZenveZa.Constants;
 using ZenveZa.Droid.Views.CustomView;
-using ZenveZa.Models;
 
 using static Android.Provider.Settings;
 
@@ -75,7 +73,7 @@ namespace ZenveZa.Droid.Views
         void DeliverySelection(object sender, EventArgs e)
         {
             HideSoftKeyboard();
-            if (ViewModel.OrderStatus == (int)BookingTypes.IsOrderBeingProcessed)
+            if (ViewModel.OrderStatus == (int)InspectionStatus.Delivery)
             {
                 DateTime today = DateTime.Today;
                 // DatePickerDialog takes a zero-based month.

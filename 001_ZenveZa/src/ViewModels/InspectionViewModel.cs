@@ -7,7 +7,6 @@ using MvvmCross;
 using MvvmCross.Commands;
 using MvvmCross.Plugin.Location;
 using MvvmCross.Plugin.Messenger;
-using ZenveZa.Excepions;
 namespace ZenveZa.ViewModels
 {
 	/// <summary>

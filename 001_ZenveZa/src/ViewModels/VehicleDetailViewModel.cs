@@ -1,8 +1,5 @@
 using MvvmCross.Commands;
 using MvvmCross.ViewModels;
-using ZenveZa.Services.Interfaces;
-using ZenveZa.Validators;
-using ZenveZa.Views;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -111,7 +108,7 @@ namespace ZenveZa.ViewModels
                 // The assigned value is not stored. The date comes from the review model's carrier
                 // info: EDelivaryDate for a new order, DelivaryDate otherwise. Needs
                 // _reviewViewModel, which only the ReviewViewModel constructor sets.
-                if (_reviewViewModel.InspectionModel.OrderStatus == OrderStatus.NewOrder)
+                if (_reviewViewModel.InspectionModel.OrderStatus == (int)InspectionStatus.Pickup)
                 {
                     _deliveryDate = _reviewViewModel.InspectionModel.CarrierInfo.EDelivaryDate;
                 }
@@ -178,9 +175,9 @@ namespace ZenveZa.ViewModels
                 // the Count() calls below, against the list just stored.
                 var pickupPhotos = _vehicleInfoTable.InspectionPhotos.Where(inspectionPhtoModel =>
                 {
-                    if (inspectionPhtoModel.InspectionType == (int)InspectionType.Pickup)
+                    if (inspectionPhtoModel.InspectionType == (int)InspectionTypes.Pickup)
                     {
-                        if (inspectionPhtoModel.CellType == (int)PhotoType.Exterior || inspectionPhtoModel.CellType == (int)PhotoType.Interior)
+                        if (inspectionPhtoModel.CellType == (int)CellType.Photo || inspectionPhtoModel.CellType == (int)CellType.AdditionalPhoto)
                         {
                             return inspectionPhtoModel.FilePath != null;
                         }
@@ -191,9 +188,9 @@ namespace ZenveZa.ViewModels
                 // The same filter, for the delivery stage.
                 var deliveryPhotos = _vehicleInfoTable.InspectionPhotos.Where(inspectionPhtoModel =>
                 {
-                    if (inspectionPhtoModel.InspectionType == (int)InspectionType.Delivery)
+                    if (inspectionPhtoModel.InspectionType == (int)InspectionTypes.Delivery)
                     {
-                        if (inspectionPhtoModel.CellType == (int)PhotoType.Exterior || inspectionPhtoModel.CellType == (int)PhotoType.Interior)
+                        if (inspectionPhtoModel.CellType == (int)CellType.Photo || inspectionPhtoModel.CellType == (int)CellType.AdditionalPhoto)
                         {
                             return inspectionPhtoModel.FilePath != null;
                         }
@@ -208,15 +205,15 @@ namespace ZenveZa.ViewModels
                 // Only a VehicleListViewModel parent enables completion; with _parent null the
                 // flag stays false. The parent's order status picks which stage's photos count.
                 // With 11 qualifying photos the flag stays false, and with 12 it becomes true.
-                if (value != null && pickupPhotos.Count() >= 12 && _parent != null && _parent.OrderStatus == OrderStatus.ActiveInPickup)
+                if (value != null && pickupPhotos.Count() >= 12 && _parent != null && _parent.OrderStatus == (int)InspectionStatus.Pickup)
                 {
                     IsPhotoSelectionCompleted = true;
                 }
-                else if (value != null && deliveryPhotos.Count() >= 12 && _parent != null && _parent.OrderStatus == OrderStatus.NewOrder)
+                else if (value != null && deliveryPhotos.Count() >= 12 && _parent != null && _parent.OrderStatus == (int)InspectionStatus.Pickup)
                 {
                     IsPhotoSelectionCompleted = true;
                 }
-                else if (value != null && pickupPhotos.Count() >= 12 && _parent != null && _parent.OrderStatus == OrderStatus.PickedUpAndActiveInDelivery)
+                else if (value != null && pickupPhotos.Count() >= 12 && _parent != null && _parent.OrderStatus == (int)InspectionStatus.PendingDelivery)
                 {
                     IsPhotoSelectionCompleted = true;
                 }

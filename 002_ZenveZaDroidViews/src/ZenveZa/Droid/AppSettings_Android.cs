@@ -1,0 +1,55 @@
+using System.IO;
+using Android.App;
+
+namespace ZenveZa.Droid
+{
+    /// <summary>
+    /// Where the app keeps its data on the device: the database in the app's files dir, the photos
+    /// and report PDFs in a folder of its external files dir.
+    /// </summary>
+    public static class AppSettings_Android
+    {
+        /// <summary>
+        /// Name of the photo folder under the external files dir; each order gets a sub folder
+        /// named after its order id.
+        /// </summary>
+        public const string PhotoFolderName = "Photos";
+
+        /// <summary>
+        /// Full path of the database file (AppSettings.DatabseName()) in the app's files dir.
+        /// </summary>
+        public static string DatabasePath()
+        {
+            var filesDir = Application.Context.FilesDir.AbsolutePath;
+            return Path.Combine(filesDir, AppSettings.DatabseName());
+        }
+
+        /// <summary>
+        /// The connection to the database at DatabasePath(). SACDBConnection keeps one shared
+        /// connection for the process; one left over for another database file (a device started
+        /// again on another data folder in the same process) is dropped first, so the tables are
+        /// created where this device keeps them.
+        /// </summary>
+        public static SACDBConnection CreateDatabaseConnection()
+        {
+            var databasePath = DatabasePath();
+            var current = SACDBConnection.DbConnection;
+            if (current != null && Path.GetFullPath(current.DatabasePath) != Path.GetFullPath(databasePath))
+            {
+                SACDBConnection.DbConnection = null;
+            }
+            return new SACDBConnection(databasePath);
+        }
+
+        /// <summary>
+        /// The photo folder under the device's external files dir, created when missing.
+        /// </summary>
+        public static string GetApplicationSDCardFolderPath()
+        {
+            var externalDir = Application.Context.GetExternalFilesDir(null).AbsolutePath;
+            var folder = Path.Combine(externalDir, PhotoFolderName);
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+    }
+}
