@@ -16,6 +16,15 @@ namespace AndroidX.AppCompat.App
     public class AppCompatActivity : Activity { }
 }
 
+namespace AndroidX.AppCompat.Widget
+{
+    public class AppCompatTextView : TextView
+    {
+        public AppCompatTextView(Context context) : base(context) { }
+        public AppCompatTextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+    }
+}
+
 namespace AndroidX.Lifecycle
 {
     public interface ILifecycleOwner { }

@@ -230,36 +230,6 @@ namespace MvvmCross.Binding.Bindings.Target
             return null;
         }
     }
-
-    /// <summary>A command bound to an event of the target (EventHandler or EventHandler&lt;T&gt;).</summary>
-    public class MvxEventCommandTargetBinding : MvxTargetBinding
-    {
-        readonly EventInfo _event;
-        readonly Delegate _handler;
-        System.Windows.Input.ICommand _command;
-
-        public MvxEventCommandTargetBinding(object target, EventInfo eventInfo) : base(target)
-        {
-            _event = eventInfo;
-            var args = eventInfo.EventHandlerType.GetMethod("Invoke").GetParameters()[1].ParameterType;
-            var method = GetType().GetMethod(nameof(OnEvent), BindingFlags.NonPublic | BindingFlags.Instance).MakeGenericMethod(args);
-            _handler = Delegate.CreateDelegate(eventInfo.EventHandlerType, this, method);
-            _event.AddEventHandler(target, _handler);
-        }
-
-        public override Type TargetType => typeof(System.Windows.Input.ICommand);
-        public override void SetValue(object value) => _command = value as System.Windows.Input.ICommand;
-
-        void OnEvent<TArgs>(object sender, TArgs args)
-        {
-            if (_command != null && _command.CanExecute(null)) _command.Execute(null);
-        }
-
-        protected override void Dispose(bool isDisposing)
-        {
-            if (Target != null) _event.RemoveEventHandler(Target, _handler);
-        }
-    }
 }
 
 namespace MvvmCross.Binding.Bindings.Target.Construction
@@ -271,7 +241,7 @@ namespace MvvmCross.Binding.Bindings.Target.Construction
     }
 
     /// <summary>Target bindings by name: custom factories first (most derived view type wins), then
-    /// the platform's own (added by the Android part), then a property, then an event of that name.</summary>
+    /// the platform's own (added by the Android part), then a settable property of that name.</summary>
     public class MvxTargetBindingFactoryRegistry : IMvxTargetBindingFactoryRegistry
     {
         public static MvxTargetBindingFactoryRegistry Current { get; set; } = new MvxTargetBindingFactoryRegistry();
@@ -296,9 +266,6 @@ namespace MvvmCross.Binding.Bindings.Target.Construction
             binding = custom.Create?.Invoke(target) ?? PlatformTargets?.Invoke(target, targetName);
             if (binding == null && MvxPropertyInfoTargetBinding.Find(target.GetType(), targetName) is PropertyInfo p && p.CanWrite)
                 binding = new MvxPropertyInfoTargetBinding(target, p);
-            if (binding == null && target.GetType().GetEvent(targetName) is EventInfo e
-                && e.EventHandlerType.GetMethod("Invoke").GetParameters().Length == 2)
-                binding = new MvxEventCommandTargetBinding(target, e);
             return binding != null;
         }
 
@@ -505,12 +472,9 @@ namespace MvvmCross.Binding.BindingContext
     {
         object DataContext { get; set; }
         event EventHandler DataContextChanged;
-        /// <summary>Runs the action once the data context is first set (at once if it is).</summary>
-        void DelayBind(Action action);
         void RegisterBinding(object target, IMvxUpdateableBinding binding);
         /// <summary>Creates and registers the bindings of an MvxBind text on the target.</summary>
         void Bind(object target, string bindingText);
-        void ClearBindings(object target);
         void ClearAllBindings();
     }
 
@@ -522,9 +486,7 @@ namespace MvvmCross.Binding.BindingContext
     public class MvxBindingContext : IMvxBindingContext
     {
         readonly List<(object Target, IMvxUpdateableBinding Binding)> _bindings = new List<(object, IMvxUpdateableBinding)>();
-        readonly List<Action> _delayed = new List<Action>();
         object _dataContext;
-        bool _hasDataContext;
 
         public MvxBindingContext(object dataContext = null)
         {
@@ -539,18 +501,9 @@ namespace MvvmCross.Binding.BindingContext
             set
             {
                 _dataContext = value;
-                _hasDataContext = true;
                 foreach (var entry in _bindings.ToList()) entry.Binding.DataContext = value;
-                var delayed = _delayed.ToList();
-                _delayed.Clear();
-                foreach (var action in delayed) action();
                 DataContextChanged?.Invoke(this, EventArgs.Empty);
             }
-        }
-
-        public void DelayBind(Action action)
-        {
-            if (_hasDataContext) action(); else _delayed.Add(action);
         }
 
         public void RegisterBinding(object target, IMvxUpdateableBinding binding) => _bindings.Add((target, binding));
@@ -568,15 +521,6 @@ namespace MvvmCross.Binding.BindingContext
             return new MvxFullBinding(description, targetBinding, dataContext);
         }
 
-        public void ClearBindings(object target)
-        {
-            foreach (var entry in _bindings.Where(b => ReferenceEquals(b.Target, target)).ToList())
-            {
-                entry.Binding.Dispose();
-                _bindings.Remove(entry);
-            }
-        }
-
         public void ClearAllBindings()
         {
             foreach (var entry in _bindings) entry.Binding.Dispose();
@@ -589,8 +533,6 @@ namespace MvvmCross.Binding.BindingContext
         public static MvxFluentBindingDescriptionSet<TOwningTarget, TSource> CreateBindingSet<TOwningTarget, TSource>(this TOwningTarget owner)
             where TOwningTarget : class, IMvxBindingContextOwner
             => new MvxFluentBindingDescriptionSet<TOwningTarget, TSource>(owner);
-
-        public static void CreateBinding(this IMvxBindingContextOwner owner, object target, string bindingText) => owner.BindingContext.Bind(target, bindingText);
     }
 
     /// <summary>Bindings written in code; Apply() creates them on the owner's binding context.</summary>
@@ -607,8 +549,6 @@ namespace MvvmCross.Binding.BindingContext
             _descriptions.Add(description);
             return description;
         }
-
-        public MvxFluentBindingDescription<TOwningTarget, TSource> Bind() => Bind(_owner);
 
         public void Apply()
         {
@@ -648,9 +588,6 @@ namespace MvvmCross.Binding.BindingContext
         { Description.Converter = converter; Description.ConverterParameter = converterParameter; return this; }
         public MvxFluentBindingDescription<TTarget, TSource> WithConversion(string converterName, object converterParameter = null)
             => WithConversion(MvxValueConverterRegistry.Current.Find(converterName), converterParameter);
-        public MvxFluentBindingDescription<TTarget, TSource> WithConversion<TConverter>(object converterParameter = null) where TConverter : IMvxValueConverter, new()
-            => WithConversion(new TConverter(), converterParameter);
-        public MvxFluentBindingDescription<TTarget, TSource> WithFallback(object fallback) { Description.FallbackValue = fallback; return this; }
         public MvxFluentBindingDescription<TTarget, TSource> Mode(MvxBindingMode mode) { Description.Mode = mode; return this; }
         public MvxFluentBindingDescription<TTarget, TSource> OneWay() => Mode(MvxBindingMode.OneWay);
         public MvxFluentBindingDescription<TTarget, TSource> TwoWay() => Mode(MvxBindingMode.TwoWay);

@@ -103,11 +103,6 @@ namespace MvvmCross.Platforms.Android.Views
         }
     }
 
-    public class MvxActivity<TViewModel> : MvxActivity where TViewModel : class, IMvxViewModel
-    {
-        public new TViewModel ViewModel { get => (TViewModel)base.ViewModel; set => base.ViewModel = value; }
-    }
-
     /// <summary>The launcher: on create it runs the app's Setup (once per run of the app), shows its
     /// layout, and once the work its OnCreate started (e.g. async database setup) is done and it is
     /// resumed, it starts the app (IMvxAppStart.StartAsync); when the app is already started it finishes.</summary>

@@ -1,5 +1,5 @@
 // Stand-in for MvvmCross for Android (Android binding): the target bindings of Android views
-// (Text, Click, LongClick, Visibility/Visible/Hidden, Checked), the Android binding context that
+// (Text, Click, LongClick, Visibility/Visible/Hidden), the Android binding context that
 // inflates a layout and applies the MvxBind attributes found in it, and the bindable list views
 // (MvxAdapter, MvxListView, MvxGridView, MvxLinearLayout, MvxRecyclerView) whose items are
 // inflated from their MvxItemTemplate with the item as data context.
@@ -46,19 +46,6 @@ namespace MvvmCross.Platforms.Android.Binding.Target
         public override void SubscribeToEvents() => View.AfterTextChanged += OnAfterTextChanged;
         void OnAfterTextChanged(object sender, global::Android.Text.AfterTextChangedEventArgs e) => FireValueChanged(View?.Text);
         protected override void Dispose(bool isDisposing) { if (View != null) View.AfterTextChanged -= OnAfterTextChanged; }
-    }
-
-    /// <summary>Checked of a CompoundButton, two-way.</summary>
-    public class MvxCompoundButtonCheckedTargetBinding : MvxAndroidTargetBinding
-    {
-        public MvxCompoundButtonCheckedTargetBinding(CompoundButton view) : base(view) { }
-        CompoundButton View => (CompoundButton)Target;
-        public override Type TargetType => typeof(bool);
-        public override MvxBindingMode DefaultMode => MvxBindingMode.TwoWay;
-        protected override void SetValueImpl(object target, object value) => ((CompoundButton)target).Checked = (bool)value;
-        public override void SubscribeToEvents() => View.CheckedChange += OnCheckedChange;
-        void OnCheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e) => FireValueChanged(e.IsChecked);
-        protected override void Dispose(bool isDisposing) { if (View != null) View.CheckedChange -= OnCheckedChange; }
     }
 
     /// <summary>A command run when the view is clicked (or long-clicked), if it can execute.</summary>
@@ -109,7 +96,6 @@ namespace MvvmCross.Platforms.Android.Binding.Target
             switch (name)
             {
                 case "Text" when target is TextView t: return new MvxTextViewTextTargetBinding(t);
-                case "Checked" when target is CompoundButton c: return new MvxCompoundButtonCheckedTargetBinding(c);
                 case "Click" when target is View v: return new MvxViewClickBinding(v);
                 case "LongClick" when target is View v: return new MvxViewClickBinding(v, true);
                 case "Visibility" when target is View v: return new MvxViewVisibilityBinding(v);
@@ -120,8 +106,9 @@ namespace MvvmCross.Platforms.Android.Binding.Target
         }
 
         public static string DefaultTargetName(object target) =>
-            target is CompoundButton ? "Checked" : target is Button ? "Click" : target is TextView ? "Text"
-            : target is MvxListView || target is MvxGridView || target is MvxLinearLayout || target is IMvxAdapter ? "ItemsSource"
+            target is Button ? "Click" : target is TextView ? "Text"
+            : target is MvxListView || target is MvxGridView || target is MvxLinearLayout || target is IMvxAdapter
+              || target is MvvmCross.DroidX.RecyclerView.MvxRecyclerView ? "ItemsSource"
             : target is View ? "Click" : "Text";
     }
 }
@@ -178,7 +165,7 @@ namespace MvvmCross.Platforms.Android.Binding.BindingContext
         {
             var text = view.Attributes?.GetAttributeValue(null, "MvxBind");
             if (!string.IsNullOrWhiteSpace(text)) Bind(view, text);
-            if (view is ViewGroup group && !(view is AdapterView) && !(view is MvxLinearLayout))
+            if (view is ViewGroup group && !(view is AdapterView) && !(view is MvxLinearLayout) && !(view is MvvmCross.DroidX.RecyclerView.MvxRecyclerView))
                 foreach (var child in Enumerable.Range(0, group.ChildCount).Select(group.GetChildAt).ToList()) BindTree(child);
         }
     }
@@ -215,12 +202,9 @@ namespace MvvmCross.Platforms.Android.Binding.Views
     public static class MvxAttributeHelpers
     {
         /// <summary>The layout id named by local:MvxItemTemplate="@layout/name" (0 when none).</summary>
-        public static int ReadListItemTemplateId(Context context, IAttributeSet attrs) => ReadTemplate(context, attrs, "MvxItemTemplate");
-        public static int ReadDropDownListItemTemplateId(Context context, IAttributeSet attrs) => ReadTemplate(context, attrs, "MvxDropDownItemTemplate");
-
-        static int ReadTemplate(Context context, IAttributeSet attrs, string name)
+        public static int ReadListItemTemplateId(Context context, IAttributeSet attrs)
         {
-            var value = attrs?.GetAttributeValue(null, name);
+            var value = attrs?.GetAttributeValue(null, "MvxItemTemplate");
             if (string.IsNullOrEmpty(value)) return 0;
             return context.Resources.GetIdentifier(value.Substring(value.IndexOf('/') + 1), "layout", context.PackageName);
         }
@@ -415,29 +399,26 @@ namespace MvvmCross.Platforms.Android.Binding.Views
         public override bool PerformItemClickAt(int position) => base.PerformItemClickAt(position) || (GetChildAt(position)?.PerformClick() ?? false);
     }
 
-    /// <summary>A LinearLayout holding one child per item (rebuilt when the items change); clicking
-    /// a child runs ItemClick with its item (long click: ItemLongClick).</summary>
-    public class MvxLinearLayout : LinearLayout
+    /// <summary>Keeps a view group's children one per item of an adapter (rebuilt when the items
+    /// change); clicking a child runs ItemClick with its item, or, with no ItemClick, clicks the
+    /// item's own view.</summary>
+    public sealed class MvxAdapterChildren
     {
         sealed class Watcher : DataSetObserver
         {
-            readonly MvxLinearLayout _owner;
-            public Watcher(MvxLinearLayout owner) { _owner = owner; }
+            readonly MvxAdapterChildren _owner;
+            public Watcher(MvxAdapterChildren owner) { _owner = owner; }
             public override void OnChanged() => _owner.Refill();
             public override void OnInvalidated() => _owner.Refill();
         }
 
+        readonly ViewGroup _group;
         readonly Watcher _watcher;
         IMvxAdapter _adapter;
 
-        public MvxLinearLayout(Context context, IAttributeSet attrs) : this(context, attrs, new MvxAdapter(context)) { }
-        public MvxLinearLayout(Context context, IAttributeSet attrs, IMvxAdapter adapter) : base(context, attrs)
-        {
-            _watcher = new Watcher(this);
-            if (adapter == null) return;
-            adapter.ItemTemplateId = MvxAttributeHelpers.ReadListItemTemplateId(context, attrs);
-            Adapter = adapter;
-        }
+        public MvxAdapterChildren(ViewGroup group) { _group = group; _watcher = new Watcher(this); }
+
+        public ICommand ItemClick { get; set; }
 
         public IMvxAdapter Adapter
         {
@@ -453,34 +434,48 @@ namespace MvvmCross.Platforms.Android.Binding.Views
             }
         }
 
-        public IEnumerable ItemsSource { get => Adapter?.ItemsSource; set => Adapter.ItemsSource = value; }
-        public int ItemTemplateId { get => Adapter?.ItemTemplateId ?? 0; set { Adapter.ItemTemplateId = value; Refill(); } }
-        public ICommand ItemClick { get; set; }
-        public ICommand ItemLongClick { get; set; }
-
-        void Refill()
+        public void Refill()
         {
-            var old = Enumerable.Range(0, ChildCount).Select(GetChildAt).ToList();
-            RemoveAllViews();
+            var old = Enumerable.Range(0, _group.ChildCount).Select(_group.GetChildAt).ToList();
+            _group.RemoveAllViews();
             if (_adapter == null) return;
             for (int i = 0; i < _adapter.Count; i++)
             {
-                var child = _adapter.GetView(i, i < old.Count ? old[i] : null, this);
+                var child = _adapter.GetView(i, i < old.Count ? old[i] : null, _group);
                 if (child == null) continue;
                 if (!old.Contains(child))
                 {
                     child.Click += (s, e) => { if (ItemClick != null) RunOn(ItemClick, child); else (child as MvxListItemView)?.Content?.PerformClick(); };
-                    child.LongClick += (s, e) => RunOn(ItemLongClick, child);
                 }
-                AddView(child);
+                _group.AddView(child);
             }
         }
 
         void RunOn(ICommand command, View child)
         {
-            var position = IndexOfChild(child);
+            var position = _group.IndexOfChild(child);
             if (position >= 0) MvxAdapterViewHelpers.Execute(command, _adapter, position);
         }
+
+        public static IMvxAdapter NewAdapter(Context context, IAttributeSet attrs)
+            => new MvxAdapter(context) { ItemTemplateId = MvxAttributeHelpers.ReadListItemTemplateId(context, attrs) };
+    }
+
+    /// <summary>A LinearLayout holding one child per item of ItemsSource, made from MvxItemTemplate.</summary>
+    public class MvxLinearLayout : LinearLayout
+    {
+        readonly MvxAdapterChildren _children;
+
+        public MvxLinearLayout(Context context, IAttributeSet attrs) : this(context, attrs, MvxAdapterChildren.NewAdapter(context, attrs)) { }
+        public MvxLinearLayout(Context context, IAttributeSet attrs, IMvxAdapter adapter) : base(context, attrs)
+        {
+            _children = new MvxAdapterChildren(this) { Adapter = adapter };
+        }
+
+        public IMvxAdapter Adapter { get => _children.Adapter; set => _children.Adapter = value; }
+        public IEnumerable ItemsSource { get => Adapter?.ItemsSource; set => Adapter.ItemsSource = value; }
+        public int ItemTemplateId { get => Adapter?.ItemTemplateId ?? 0; set { Adapter.ItemTemplateId = value; _children.Refill(); } }
+        public ICommand ItemClick { get => _children.ItemClick; set => _children.ItemClick = value; }
     }
 }
 
@@ -488,61 +483,20 @@ namespace MvvmCross.DroidX.RecyclerView
 {
     using AndroidX.RecyclerView.Widget;
 
-    /// <summary>A RecyclerView bound like the list views: ItemsSource, ItemTemplateId (or MvxItemTemplate), ItemClick.</summary>
+    /// <summary>A RecyclerView bound like MvxLinearLayout: one child per item of ItemsSource, made from
+    /// MvxItemTemplate (or ItemTemplateId); ItemClick runs with the item.</summary>
     public class MvxRecyclerView : RecyclerView
     {
-        public MvxRecyclerView(Context context, IAttributeSet attrs) : this(context, attrs, new MvxRecyclerAdapter(context)) { }
-        public MvxRecyclerView(Context context, IAttributeSet attrs, MvxRecyclerAdapter adapter) : base(context, attrs)
+        readonly MvxAdapterChildren _children;
+
+        public MvxRecyclerView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
-            adapter.ItemTemplateId = MvxAttributeHelpers.ReadListItemTemplateId(context, attrs);
-            SetAdapter(adapter);
+            _children = new MvxAdapterChildren(this) { Adapter = MvxAdapterChildren.NewAdapter(context, attrs) };
         }
 
-        public MvxRecyclerAdapter Adapter => GetAdapter() as MvxRecyclerAdapter;
+        public IMvxAdapter Adapter { get => _children.Adapter; set => _children.Adapter = value; }
         public IEnumerable ItemsSource { get => Adapter?.ItemsSource; set => Adapter.ItemsSource = value; }
-        public int ItemTemplateId { get => Adapter?.ItemTemplateId ?? 0; set { Adapter.ItemTemplateId = value; Adapter.NotifyDataSetChanged(); } }
-        public ICommand ItemClick { get => Adapter?.ItemClick; set => Adapter.ItemClick = value; }
-        public override bool PerformItemClickAt(int position) => GetChildAt(position)?.PerformClick() ?? false;
-    }
-
-    public class MvxRecyclerAdapter : RecyclerView.Adapter
-    {
-        readonly MvxAdapter _items;
-
-        public MvxRecyclerAdapter(Context context) { _items = new MvxAdapter(context); _items.RegisterDataSetObserver(new Watcher(this)); }
-
-        sealed class Watcher : DataSetObserver
-        {
-            readonly MvxRecyclerAdapter _owner;
-            public Watcher(MvxRecyclerAdapter owner) { _owner = owner; }
-            public override void OnChanged() => _owner.NotifyDataSetChanged();
-        }
-
-        public IEnumerable ItemsSource { get => _items.ItemsSource; set => _items.ItemsSource = value; }
-        public int ItemTemplateId { get => _items.ItemTemplateId; set => _items.ItemTemplateId = value; }
-        public ICommand ItemClick { get; set; }
-        public override int ItemCount => _items.Count;
-
-        public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType) => new MvxRecyclerViewHolder(new FrameLayout(parent.Context), this);
-
-        public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
-        {
-            var frame = (FrameLayout)holder.ItemView;
-            var old = frame.GetChildAt(0);
-            frame.RemoveAllViews();
-            var view = _items.GetView(position, old, frame);
-            (view.Parent as ViewGroup)?.RemoveView(view);
-            frame.AddView(view);
-            ((MvxRecyclerViewHolder)holder).Item = _items.GetRawItem(position);
-        }
-
-        sealed class MvxRecyclerViewHolder : RecyclerView.ViewHolder
-        {
-            public object Item;
-            public MvxRecyclerViewHolder(View itemView, MvxRecyclerAdapter owner) : base(itemView)
-            {
-                itemView.Click += (s, e) => { if (owner.ItemClick?.CanExecute(Item) == true) owner.ItemClick.Execute(Item); };
-            }
-        }
+        public int ItemTemplateId { get => Adapter?.ItemTemplateId ?? 0; set { Adapter.ItemTemplateId = value; _children.Refill(); } }
+        public ICommand ItemClick { get => _children.ItemClick; set => _children.ItemClick = value; }
     }
 }

@@ -162,7 +162,7 @@ namespace Android.StandIn
             foreach (var d in OpenDialogs()) sb.AppendLine("dialog " + d);
             List<object> left; lock (LeftApp) left = LeftApp.ToList();
             if (left.Count > 0) sb.AppendLine("left the app:");
-            for (int i = 0; i < left.Count; i++) sb.AppendLine("  " + (i + 1) + ". " + (left[i] is Android.Content.Intent ? "intent " : "") + left[i]);
+            for (int i = 0; i < left.Count; i++) sb.AppendLine("  " + (i + 1) + ". " + left[i]);
             lock (Errors) foreach (var e in Errors) sb.AppendLine("CRASH: " + e.GetType().FullName + ": " + e.Message);
             return sb.ToString();
         });
@@ -177,7 +177,7 @@ namespace Android.StandIn
             {
                 var line = new StringBuilder(new string(' ', depth * 2) + view.GetType().Name);
                 if (idName != null) line.Append(" #" + idName);
-                if (text != null) line.Append(" \"" + text.Text + "\"");
+                if (text != null) line.Append(" \"" + text.Text.Replace("\n", "\\n") + "\"");
                 if (text != null && text.Text == "" && text.Hint != null) line.Append(" (hint \"" + text.Hint + "\")");
                 if (!string.IsNullOrEmpty(text?.Error)) line.Append(" (error \"" + text.Error + "\")");
                 if (!view.Enabled) line.Append(" [disabled]");
