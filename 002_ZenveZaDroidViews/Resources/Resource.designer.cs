@@ -393,58 +393,61 @@ namespace ZenveZa.Droid
             public const int txt_Instruction = 0x7f080069;
 
             // aapt resource value: 0x7F08006A
-            public const int txt_OrderName = 0x7f08006a;
+            public const int txt_NoDrafts = 0x7f08006a;
 
             // aapt resource value: 0x7F08006B
-            public const int txt_PendingOrderId = 0x7f08006b;
+            public const int txt_OrderName = 0x7f08006b;
 
             // aapt resource value: 0x7F08006C
-            public const int txt_PendingReports = 0x7f08006c;
+            public const int txt_PendingOrderId = 0x7f08006c;
 
             // aapt resource value: 0x7F08006D
-            public const int txt_ProfileTitle = 0x7f08006d;
+            public const int txt_PendingReports = 0x7f08006d;
 
             // aapt resource value: 0x7F08006E
-            public const int txt_ReviewDeliveryDate = 0x7f08006e;
+            public const int txt_ProfileTitle = 0x7f08006e;
 
             // aapt resource value: 0x7F08006F
-            public const int txt_ReviewPhotoName = 0x7f08006f;
+            public const int txt_ReviewDeliveryDate = 0x7f08006f;
 
             // aapt resource value: 0x7F080070
-            public const int txt_ReviewPickupDate = 0x7f080070;
+            public const int txt_ReviewPhotoName = 0x7f080070;
 
             // aapt resource value: 0x7F080071
-            public const int txt_ReviewVehicleName = 0x7f080071;
+            public const int txt_ReviewPickupDate = 0x7f080071;
 
             // aapt resource value: 0x7F080072
-            public const int txt_SplashTitle = 0x7f080072;
+            public const int txt_ReviewVehicleName = 0x7f080072;
 
             // aapt resource value: 0x7F080073
-            public const int txt_Stage = 0x7f080073;
+            public const int txt_SplashTitle = 0x7f080073;
 
             // aapt resource value: 0x7F080074
-            public const int txt_stage2 = 0x7f080074;
+            public const int txt_Stage = 0x7f080074;
 
             // aapt resource value: 0x7F080075
-            public const int txt_Stage_2 = 0x7f080075;
+            public const int txt_stage2 = 0x7f080075;
 
             // aapt resource value: 0x7F080076
-            public const int txt_Title = 0x7f080076;
+            public const int txt_Stage_2 = 0x7f080076;
 
             // aapt resource value: 0x7F080077
-            public const int txt_UserEmail = 0x7f080077;
+            public const int txt_Title = 0x7f080077;
 
             // aapt resource value: 0x7F080078
-            public const int txt_UserName = 0x7f080078;
+            public const int txt_UserEmail = 0x7f080078;
 
             // aapt resource value: 0x7F080079
-            public const int txt_VehicleName = 0x7f080079;
+            public const int txt_UserName = 0x7f080079;
 
             // aapt resource value: 0x7F08007A
-            public const int txtPickUp = 0x7f08007a;
+            public const int txt_VehicleName = 0x7f08007a;
 
             // aapt resource value: 0x7F08007B
-            public const int vehiclelist = 0x7f08007b;
+            public const int txtPickUp = 0x7f08007b;
+
+            // aapt resource value: 0x7F08007C
+            public const int vehiclelist = 0x7f08007c;
         }
 
         public partial class Layout

@@ -74,7 +74,8 @@ namespace ZenveZa.Droid.Views.Adapters
 
         /// <summary>
         /// One thumbnail per taken photo (spot or extra photo cell with a file), captioned with its
-        /// spot and, when the note cell of that spot has text, the note. The label and strip are
+        /// spot ("Extra photo" for an extra one) and, when the note cell of that spot has text, the
+        /// note. The label and strip are
         /// hidden when the list holds no photo.
         /// </summary>
         void FillPhotos(View row, List<InspectionPhotosTable> photos, int labelId, int scrollId, int stripId)
@@ -106,7 +107,8 @@ namespace ZenveZa.Droid.Views.Adapters
                     && p.LocationType == photo.LocationType
                     && p.InspectionType == photo.InspectionType
                     && !string.IsNullOrEmpty(p.Note));
-                string caption = photo.LocationName;
+                // Extra photos have no spot name of their own.
+                string caption = string.IsNullOrEmpty(photo.LocationName) ? "Extra photo" : photo.LocationName;
                 if (note != null)
                 {
                     caption += " - " + note.Note;

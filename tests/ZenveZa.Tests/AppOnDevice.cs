@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using System.Linq;
+using Android.StandIn;
+using Android.Widget;
+using SkiaSharp;
+using Xunit;
+
+namespace ZenveZa.Tests
+{
+    /// <summary>Starts the app on the stand-in device as the example does, and works its screens.</summary>
+    static class AppOnDevice
+    {
+        public static string NewFolder() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "zenveza-" + Guid.NewGuid().ToString("N"))).FullName;
+
+        /// <summary>A fresh start of the app's process on the folder (a new one when none is given).</summary>
+        public static string Start(string folder = null)
+        {
+            if (Device.Running) Device.Quit();
+            // Static state of the app's process, which a real restart would drop.
+            SACDBConnection.DbConnection = null;
+            App.User = null;
+            App.IsOrderManipulated = false;
+            folder ??= NewFolder();
+            Device.Start(typeof(ZenveZa.Droid.Views.BaseView).Assembly, folder);
+            Assert.Empty(Device.Errors);
+            return folder;
+        }
+
+        public static string Screen => Device.TopActivity?.GetType().Name;
+
+        public static T ViewModel<T>() where T : class => (T)((dynamic)Device.TopActivity).ViewModel;
+
+        public static DeviceDialog Dialog => Device.Dialogs.LastOrDefault();
+
+        public static string Text(string id)
+        {
+            var view = Device.TopActivity.FindViewById(Device.ResourceId("id", id));
+            return ((TextView)view).Text;
+        }
+
+        /// <summary>A new user's profile, saved from the first screen.</summary>
+        public static string StartWithProfile(string first = "John", string last = "Doe", string email = "john@example.com")
+        {
+            var folder = Start();
+            Device.Type("edt_FirstName", first);
+            Device.Type("edt_LastName", last);
+            Device.Type("edt_EmailAddress", email);
+            Device.Tap("btn_GetStarted");
+            return folder;
+        }
+
+        /// <summary>A small JPEG for the camera to point at.</summary>
+        public static string Jpeg()
+        {
+            var path = Path.Combine(NewFolder(), "car.jpg");
+            using var bitmap = new SKBitmap(64, 48);
+            using (var canvas = new SKCanvas(bitmap)) canvas.Clear(SKColors.SteelBlue);
+            using var data = bitmap.Encode(SKEncodedImageFormat.Jpeg, 90);
+            File.WriteAllBytes(path, data.ToArray());
+            return path;
+        }
+    }
+}
