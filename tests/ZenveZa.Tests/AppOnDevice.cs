@@ -50,6 +50,48 @@ namespace ZenveZa.Tests
             return folder;
         }
 
+        /// <summary>On the landing screen: an order id and Go.</summary>
+        public static void Go(string orderId)
+        {
+            Device.Type("edt_OrderId", orderId);
+            Device.Tap("btn_Go");
+        }
+
+        public static void VehicleDetails(string make, string model, int deliveryInDays)
+        {
+            Device.Type("edt_Make", make);
+            Device.Type("edt_Model", model);
+            Device.Tap("date_PickUp");
+            Device.Date(DateTime.Today);
+            Device.Tap("date_Delivery");
+            Device.Date(DateTime.Today.AddDays(deliveryInDays));
+            Device.Tap("btn_Next");
+        }
+
+        /// <summary>On the photo screen: every spot through its hint and the camera.</summary>
+        public static void TakeAllSpots(string jpeg)
+        {
+            Device.Camera(jpeg);
+            if (Dialog != null) Device.Answer("Ok");
+            Device.Item("ll_Thumbnails", 0);
+            for (var spot = 0; spot < 12; spot++) Device.Tap("btn_Capture");
+            if (Dialog != null) Device.Answer("OK");
+        }
+
+        /// <summary>The whole vehicle of a pickup: details, twelve spots, an extra photo with a
+        /// note, Next; ends on the vehicle list.</summary>
+        public static void PickupVehicle(string jpeg, string make = "Toyota", string model = "Corolla", string note = "scratch")
+        {
+            VehicleDetails(make, model, 5);
+            TakeAllSpots(jpeg);
+            Device.Tap("ll_RightBtn");
+            Device.Answer("Yes");
+            Device.Type("edt_Note", note);
+            Device.Tap("btn_right");
+            Device.Tap("btn_Next");
+            Device.Answer("Ok");
+        }
+
         /// <summary>A small JPEG for the camera to point at.</summary>
         public static string Jpeg()
         {
