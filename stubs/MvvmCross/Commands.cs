@@ -182,12 +182,3 @@ namespace MvvmCross.Commands
             => CanExecute(parameter) ? Run(() => _execute(parameter)) : Task.CompletedTask;
     }
 }
-
-/// <summary>
-/// Execute() without an argument on any ICommand. It sits in the global namespace because the
-/// views that call it import no MvvmCross namespace.
-/// </summary>
-public static class MvxCommandExtensions
-{
-    public static void Execute(this ICommand command) => command.Execute(null);
-}

@@ -25,20 +25,11 @@ namespace ZenveZa.Droid
         }
 
         /// <summary>
-        /// The connection to the database at DatabasePath(). SACDBConnection keeps one shared
-        /// connection for the process; one left over for another database file (a device started
-        /// again on another data folder in the same process) is dropped first, so the tables are
-        /// created where this device keeps them.
+        /// The shared connection to the database at DatabasePath().
         /// </summary>
         public static SACDBConnection CreateDatabaseConnection()
         {
-            var databasePath = DatabasePath();
-            var current = SACDBConnection.DbConnection;
-            if (current != null && Path.GetFullPath(current.DatabasePath) != Path.GetFullPath(databasePath))
-            {
-                SACDBConnection.DbConnection = null;
-            }
-            return new SACDBConnection(databasePath);
+            return new SACDBConnection(DatabasePath());
         }
 
         /// <summary>
