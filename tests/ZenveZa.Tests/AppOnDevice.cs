@@ -79,17 +79,17 @@ namespace ZenveZa.Tests
         }
 
         /// <summary>The whole vehicle of a pickup: details, twelve spots, an extra photo with a
-        /// note, Next; ends on the vehicle list.</summary>
-        public static void PickupVehicle(string jpeg, string make = "Toyota", string model = "Corolla", string note = "scratch")
+        /// note, Next; ends on the vehicle list (which asks "add more?" only while it holds one vehicle).</summary>
+        public static void PickupVehicle(string jpeg, string make = "Toyota", string model = "Corolla", string note = "scratch", int deliveryInDays = 5)
         {
-            VehicleDetails(make, model, 5);
+            VehicleDetails(make, model, deliveryInDays);
             TakeAllSpots(jpeg);
             Device.Tap("ll_RightBtn");
             Device.Answer("Yes");
             Device.Type("edt_Note", note);
             Device.Tap("btn_right");
             Device.Tap("btn_Next");
-            Device.Answer("Ok");
+            if (Dialog != null) Device.Answer("Ok");
         }
 
         /// <summary>A small JPEG for the camera to point at.</summary>
@@ -101,6 +101,22 @@ namespace ZenveZa.Tests
             using var data = bitmap.Encode(SKEncodedImageFormat.Jpeg, 90);
             File.WriteAllBytes(path, data.ToArray());
             return path;
+        }
+
+        /// <summary>On the delivery photo screen: every spot through its hint, the camera, the
+        /// note prompt (Yes) and the note's Next; ends there with all twelve taken.</summary>
+        public static void TakeAllDeliverySpots(string jpeg)
+        {
+            Device.Camera(jpeg);
+            if (Dialog != null) Device.Answer("Ok");
+            Device.Item("grid", 0);
+            for (var spot = 0; spot < 12; spot++)
+            {
+                Device.Tap("btn_Capture");
+                Device.Answer("Yes");
+                Device.Tap("btn_CaptureNext");
+            }
+            if (Dialog != null) Device.Answer("OK");
         }
     }
 }

@@ -1,0 +1,62 @@
+using System.IO;
+using System.Linq;
+using Android.StandIn;
+using Xunit;
+using ZenveZa.ViewModels;
+
+namespace ZenveZa.Tests
+{
+    public class PickupTests
+    {
+        [Fact]
+        public void A_pickup_of_two_vehicles_reaches_the_review()
+        {
+            var jpeg = AppOnDevice.Jpeg();
+            AppOnDevice.StartWithProfile();
+            AppOnDevice.Go("P100");
+            AppOnDevice.PickupVehicle(jpeg);
+            Assert.Equal("VehicleListView", AppOnDevice.Screen);
+            Assert.Equal("Toyota Corolla", AppOnDevice.ViewModel<VehicleListViewModel>().AllVehiclesList.Single().FullVehicleName);
+            var photos = Directory.GetFiles(Path.Combine(App.SDCardPath, "P100"));
+            Assert.Equal(13, photos.Count(p => !p.Contains("_thumbnail")));
+            Assert.Equal(13, photos.Count(p => p.Contains("_thumbnail")));
+
+            // The second vehicle: the list asks "add more?" only while it holds one vehicle.
+            Device.Tap("ll_RightBtn");
+            AppOnDevice.PickupVehicle(jpeg, "Honda", "Civic");
+            Assert.Null(AppOnDevice.Dialog);
+            Assert.Equal(52, Directory.GetFiles(Path.Combine(App.SDCardPath, "P100")).Length);
+            Device.Tap("btn_Next");
+            Assert.Equal("ReviewView", AppOnDevice.Screen);
+            Assert.Equal(new[] { "Toyota Corolla", "Honda Civic" }, AppOnDevice.ViewModel<ReviewViewModel>().AllVehiclesList.Select(v => v.FullVehicleName));
+        }
+
+        [Fact]
+        public void Vehicle_details_without_a_make_alert()
+        {
+            AppOnDevice.StartWithProfile();
+            AppOnDevice.Go("P100");
+            AppOnDevice.VehicleDetails("", "Corolla", 5);
+            Assert.Equal("Vehicle Make is required!", AppOnDevice.Dialog.Message);
+            Assert.Equal("VehicalInfoView", AppOnDevice.Screen);
+        }
+
+        [Fact]
+        public void Next_with_a_spot_left_empty_alerts()
+        {
+            var jpeg = AppOnDevice.Jpeg();
+            AppOnDevice.StartWithProfile();
+            AppOnDevice.Go("P100");
+            AppOnDevice.VehicleDetails("Toyota", "Corolla", 5);
+            Device.Camera(jpeg);
+            Device.Answer("Ok");
+            Device.Item("ll_Thumbnails", 0);
+            for (var spot = 0; spot < 11; spot++) Device.Tap("btn_Capture");
+            Device.Camera(null); // the user cancels the camera at the last spot
+            Device.Tap("btn_Capture");
+            Device.Tap("btn_Next");
+            Assert.Equal("Please take or select the photo!", AppOnDevice.Dialog.Message);
+            Assert.Equal("UploadPhotoView", AppOnDevice.Screen);
+        }
+    }
+}
