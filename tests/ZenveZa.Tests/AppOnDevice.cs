@@ -118,5 +118,14 @@ namespace ZenveZa.Tests
             }
             if (Dialog != null) Device.Answer("OK");
         }
+
+        /// <summary>On the review: SEND REPORT, then back from the mail app to the landing screen
+        /// (putting off the rating prompt when it comes).</summary>
+        public static void SendReport()
+        {
+            Device.Tap("btn_Send");
+            Device.Back();
+            if (Dialog?.Buttons.Contains("Remind me later") == true) Device.Answer("Remind me later");
+        }
     }
 }
