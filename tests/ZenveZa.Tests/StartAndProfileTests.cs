@@ -11,14 +11,14 @@ namespace ZenveZa.Tests
         [Fact]
         public void A_fresh_start_creates_the_database_and_opens_the_profile_screen()
         {
-            var folder = AppOnDevice.Start();
+            AppOnDevice.Start();
             Assert.Equal("UserProfileView", AppOnDevice.Screen);
             Assert.Equal("Profile", AppOnDevice.Text("txt_Title"));
 
             using var db = new SQLiteConnection(Path.Combine(Device.FilesDir, AppSettings.DatabseName()));
             var tables = db.QueryScalars<string>("SELECT name FROM sqlite_master WHERE type = 'table'");
-            Assert.Contains("InspectionsTable", tables);
-            Assert.Contains("UserProfileTable", tables);
+            foreach (var table in new[] { "UserProfileTable", "InspectionsTable", "CarrierInfoTable", "VehicleInfoTable", "InspectionPhotosTable" })
+                Assert.Contains(table, tables);
             Assert.Equal(1, db.ExecuteScalar<int>("PRAGMA user_version"));
         }
 
