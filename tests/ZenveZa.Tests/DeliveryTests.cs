@@ -1,0 +1,102 @@
+using System;
+using System.IO;
+using System.Linq;
+using Android.StandIn;
+using iTextSharp.text.pdf;
+using Xunit;
+
+namespace ZenveZa.Tests
+{
+    public class DeliveryTests
+    {
+        /// <summary>Review's SEND REPORT, then back from the mail app to the landing screen.</summary>
+        static void SendReport()
+        {
+            Device.Tap("btn_Send");
+            Device.Back();
+            if (AppOnDevice.Dialog != null) Device.Answer("Remind me later");
+        }
+
+        /// <summary>A stored pickup "P100" with one vehicle, taken up again from the delivery
+        /// tab's row; ends on the delivery date screen.</summary>
+        static string PendingPickupToDeliveryDate()
+        {
+            var jpeg = AppOnDevice.Jpeg();
+            AppOnDevice.StartWithProfile();
+            AppOnDevice.Go("P100");
+            AppOnDevice.PickupVehicle(jpeg);
+            Device.Tap("btn_Next");
+            SendReport();
+            Device.Tap("btn_Delivery");
+            Device.Item("ll_AllOrders", 0);
+            Assert.Equal("DeliveryUploadPhotoView", AppOnDevice.Screen);
+            AppOnDevice.TakeAllDeliverySpots(jpeg);
+            Device.Tap("btn_Next");
+            Assert.Equal("DCarrierInfoView", AppOnDevice.Screen);
+            return jpeg;
+        }
+
+        static InspectionsTable Stored(string orderId) =>
+            SACDBConnection.DbConnection.Table<InspectionsTable>().ToListAsync().Result.Single(i => i.OrderId == orderId);
+
+        static int[] StoredPhotoKinds() =>
+            SACDBConnection.DbConnection.Table<InspectionPhotosTable>().ToListAsync().Result
+                .Where(p => !string.IsNullOrEmpty(p.FilePath)).Select(p => p.InspectionType).Distinct().OrderBy(k => k).ToArray();
+
+        [Fact]
+        public void A_pending_pickup_is_delivered_from_the_delivery_tab()
+        {
+            PendingPickupToDeliveryDate();
+            Device.Tap("datePickUpDelivery");
+            Device.Date(DateTime.Today);
+            Device.Tap("btn_Next");
+            Assert.Equal("ReviewView", AppOnDevice.Screen);
+            SendReport();
+
+            Assert.Equal("HomeView", AppOnDevice.Screen);
+            var order = Stored("P100");
+            Assert.Equal((int)InspectionStatus.Complete, order.OrderStatus);
+            Assert.Equal("Delivery - P100", order.FullOrderName);
+            Assert.Equal(new[] { 0, 1 }, StoredPhotoKinds());
+            Assert.Empty(AppOnDevice.ViewModel<LandingViewModel>().AllOrders);
+
+            // The user and vehicle page, 13 pickup photos (12 spots and the extra), 12 delivery photos.
+            var pdf = Path.Combine(App.SDCardPath, "P100", "Delivery(P100).pdf");
+            Assert.Equal(pdf, order.PDFPath);
+            var reader = new PdfReader(pdf);
+            Assert.Equal(1 + 13 + 12, reader.NumberOfPages);
+            reader.Close();
+        }
+
+        [Fact]
+        public void Next_without_a_delivery_date_alerts()
+        {
+            PendingPickupToDeliveryDate();
+            Device.Tap("btn_Next");
+            Assert.Equal("Deliver date is empty!", AppOnDevice.Dialog.Message);
+            Assert.Equal("DCarrierInfoView", AppOnDevice.Screen);
+        }
+
+        [Fact]
+        public void A_delivery_only_order_is_stored_with_status_2()
+        {
+            var jpeg = AppOnDevice.Jpeg();
+            AppOnDevice.StartWithProfile();
+            Device.Tap("btn_Delivery");
+            AppOnDevice.Go("D200");
+            AppOnDevice.VehicleDetails("Ford", "Focus", 0);
+            Assert.Equal("DeliveryUploadPhotoView", AppOnDevice.Screen);
+            AppOnDevice.TakeAllDeliverySpots(jpeg);
+            Device.Tap("btn_Next");
+            Assert.Equal("VehicleListView", AppOnDevice.Screen);
+            Device.Answer("Ok");
+            Device.Tap("btn_Next");
+            Assert.Equal("ReviewView", AppOnDevice.Screen);
+            SendReport();
+
+            Assert.Equal("HomeView", AppOnDevice.Screen);
+            Assert.Equal((int)InspectionStatus.Delivery, Stored("D200").OrderStatus);
+            Assert.Equal(new[] { 1 }, StoredPhotoKinds());
+        }
+    }
+}
