@@ -137,18 +137,13 @@ namespace ZenveZa
         }
 
         /// <summary>
-        /// Checks the names with ProfileValidator and that an email is given, since reports are
-        /// mailed with it in cc; then inserts or updates the profile. A new user goes on to the
-        /// landing screen, a returning one is told the profile was saved.
+        /// Checks the names with ProfileValidator, then inserts or updates the profile. A new user
+        /// goes on to the landing screen, a returning one is told the profile was saved.
         /// </summary>
         public async Task DoSaveProfileCommand()
         {
             var validator = new ProfileValidator();
-            if (validator.Validate(_userProfileModel) && string.IsNullOrWhiteSpace(EmailAddress))
-            {
-                validator.ErrorMessage = "Validator_Profile_EmptyEmail";
-            }
-            if (!string.IsNullOrWhiteSpace(validator.ErrorMessage))
+            if (!validator.Validate(_userProfileModel))
             {
                 ShowAlert(validator.Title, validator.ErrorMessage);
                 return;
