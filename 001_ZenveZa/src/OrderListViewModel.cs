@@ -160,24 +160,10 @@ namespace ZenveZa
             }, null);
         }
 
-        /// <summary>
-        /// Files are removed only after the database delete succeeds. The folder is
-        /// App.SDCardPath/OrderId, so every copy id such as "A12(1)" has its own folder.
-        /// </summary>
         public async void DeleteOrder(InspectionsTable _inspectionModel)
         {
-            var result = await SACTableManipulations.Instance.DeleteAllDataWithChildren<InspectionsTable>(_inspectionModel);
-
-            if (result)
+            if (await DeleteInspectionWithPhotos(_inspectionModel))
             {
-                var fileStore = Mvx.IoCProvider.Resolve<IMvxFileStore>();
-                var directory = Path.Combine(App.SDCardPath, _inspectionModel.OrderId);
-                if (fileStore.FolderExists(directory))
-                {
-                    fileStore.DeleteFolder(directory, true);
-                }
-                // Marks the stored orders as changed so that other screens can reload them.
-                App.IsOrderManipulated = true;
                 ShowAlert(this["Common_Alert_Title"], this["Order_Message_Deleted"]);
                 GetAllOrders();
             }

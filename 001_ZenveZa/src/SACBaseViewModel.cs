@@ -20,6 +20,8 @@ using SQLite;
 using System.Resources;
 using System.Collections.ObjectModel;
 using SQLiteNetExtensionsAsync.Extensions;
+using System.IO;
+using MvvmCross.Plugin.File;
 
 namespace ZenveZa
 {
@@ -316,6 +318,28 @@ namespace ZenveZa
                     NavigateToMainScreen();
                 });
             }
+        }
+
+        /// <summary>
+        /// Files are removed only after the database delete succeeds. The folder is
+        /// App.SDCardPath/OrderId, so every copy id such as "A12(1)" has its own folder.
+        /// </summary>
+        public async Task<bool> DeleteInspectionWithPhotos(InspectionsTable _inspectionModel)
+        {
+            var result = await SACTableManipulations.Instance.DeleteAllDataWithChildren<InspectionsTable>(_inspectionModel);
+
+            if (result)
+            {
+                var fileStore = Mvx.IoCProvider.Resolve<IMvxFileStore>();
+                var directory = Path.Combine(App.SDCardPath, _inspectionModel.OrderId);
+                if (fileStore.FolderExists(directory))
+                {
+                    fileStore.DeleteFolder(directory, true);
+                }
+                // Marks the stored orders as changed so that other screens can reload them.
+                App.IsOrderManipulated = true;
+            }
+            return result;
         }
 
         public void NavigateToMainScreen()

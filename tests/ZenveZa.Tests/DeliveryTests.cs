@@ -9,14 +9,6 @@ namespace ZenveZa.Tests
 {
     public class DeliveryTests
     {
-        /// <summary>Review's SEND REPORT, then back from the mail app to the landing screen.</summary>
-        static void SendReport()
-        {
-            Device.Tap("btn_Send");
-            Device.Back();
-            if (AppOnDevice.Dialog != null) Device.Answer("Remind me later");
-        }
-
         /// <summary>A stored pickup "P100" with one vehicle, taken up again from the delivery
         /// tab's row; ends on the delivery date screen.</summary>
         static string PendingPickupToDeliveryDate()
@@ -26,7 +18,7 @@ namespace ZenveZa.Tests
             AppOnDevice.Go("P100");
             AppOnDevice.PickupVehicle(jpeg);
             Device.Tap("btn_Next");
-            SendReport();
+            AppOnDevice.SendReport();
             Device.Tap("btn_Delivery");
             Device.Item("ll_AllOrders", 0);
             Assert.Equal("DeliveryUploadPhotoView", AppOnDevice.Screen);
@@ -51,7 +43,7 @@ namespace ZenveZa.Tests
             Device.Date(DateTime.Today);
             Device.Tap("btn_Next");
             Assert.Equal("ReviewView", AppOnDevice.Screen);
-            SendReport();
+            AppOnDevice.SendReport();
 
             Assert.Equal("HomeView", AppOnDevice.Screen);
             var order = Stored("P100");
@@ -92,7 +84,7 @@ namespace ZenveZa.Tests
             Device.Answer("Ok");
             Device.Tap("btn_Next");
             Assert.Equal("ReviewView", AppOnDevice.Screen);
-            SendReport();
+            AppOnDevice.SendReport();
 
             Assert.Equal("HomeView", AppOnDevice.Screen);
             Assert.Equal((int)InspectionStatus.Delivery, Stored("D200").OrderStatus);

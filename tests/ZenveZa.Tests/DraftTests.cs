@@ -59,10 +59,8 @@ namespace ZenveZa.Tests
             Device.Tap("btn_Next");
             if (AppOnDevice.Dialog != null) Device.Answer("Ok");
             Device.Tap("btn_Next");
-            Device.Tap("btn_Send");
-            Device.Back();
+            AppOnDevice.SendReport();
             Assert.Equal("HomeView", AppOnDevice.Screen);
-            if (AppOnDevice.Dialog != null) Device.Answer("Remind me later");
 
             Assert.Empty(Drafts());
             Device.Back();

@@ -1,9 +1,7 @@
-using System.IO;
 using System.Linq;
 using System.Windows.Input;
 using MvvmCross;
 using MvvmCross.Commands;
-using MvvmCross.Plugin.File;
 using ZenveZa.Helpers;
 
 namespace ZenveZa.ViewModels
@@ -121,21 +119,13 @@ namespace ZenveZa.ViewModels
         }
 
         /// <summary>
-        /// Removes the draft with its carrier, vehicles and photo rows, then its photo folder
-        /// App.SDCardPath/OrderId, and reloads the list.
+        /// Removes the draft with its carrier, vehicles, photo rows and photo folder, then reloads
+        /// the list.
         /// </summary>
         public async void DeleteDraft(InspectionsTable _inspectionModel)
         {
-            var result = await SACTableManipulations.Instance.DeleteAllDataWithChildren<InspectionsTable>(_inspectionModel);
-            if (result)
+            if (await DeleteInspectionWithPhotos(_inspectionModel))
             {
-                var fileStore = Mvx.IoCProvider.Resolve<IMvxFileStore>();
-                var directory = Path.Combine(App.SDCardPath, _inspectionModel.OrderId);
-                if (fileStore.FolderExists(directory))
-                {
-                    fileStore.DeleteFolder(directory, true);
-                }
-                App.IsOrderManipulated = true;
                 GetAllDrafts();
             }
         }
