@@ -1086,23 +1086,18 @@ namespace ZenveZa
 		public static int currLocationType = 0;
 		public void AddNoteAlert()
 		{
-            // Only a "Yes" answer is acted on, so the inner else is never reached and a "No" does
-            // not advance.
             SACCommonUtility.DisplayAlertWithActionAsync(this["Upload_AlertMessage_AddNote"], this["Common_Alert_Title"], this["Common_No_Title"], this["Common_Yes_Title"], (result) =>
 			 {
+                 this.IsAlertShown = true;
                  if (result == true)
                  {
-                     this.IsAlertShown = true;
-                     if (result == true)
-                     {
-                         IsNoNotePressed = false;
-                         DoShowNoteCommand(_inspectionPhotoModel.LocationType);
-                     }
-                     else
-                     {
-                         this.IsNoNotePressed = true;
-                         ShowNextScreen();
-                     }
+                     IsNoNotePressed = false;
+                     DoShowNoteCommand(_inspectionPhotoModel.LocationType);
+                 }
+                 else
+                 {
+                     this.IsNoNotePressed = true;
+                     ShowNextScreen();
                  }
 			 });
 		}

@@ -61,6 +61,23 @@ namespace ZenveZa.Tests
         }
 
         [Fact]
+        public void No_to_a_note_after_a_delivery_photo_opens_the_next_spot()
+        {
+            var jpeg = AppOnDevice.Jpeg();
+            AppOnDevice.StartWithProfile();
+            Device.Tap("btn_Delivery");
+            AppOnDevice.Go("D201");
+            AppOnDevice.VehicleDetails("Ford", "Focus", 0);
+            Device.Camera(jpeg);
+            if (AppOnDevice.Dialog != null) Device.Answer("Ok");
+            Device.Item("grid", 0);
+            Device.Tap("btn_Capture");
+            Device.Answer("No");
+            Assert.Equal("HintView", AppOnDevice.Screen);
+            Assert.Equal("Hood", AppOnDevice.ViewModel<ZenveZa.ViewModels.HintViewModel>().LocationName);
+        }
+
+        [Fact]
         public void Next_without_a_delivery_date_alerts()
         {
             PendingPickupToDeliveryDate();
