@@ -43,6 +43,7 @@ namespace ZenveZa.Droid.Views
         IMvxMessenger messenger;
         MvxListView _lstViewPickupReview;
         CustomButton btn_Send;
+        CustomButton btn_SaveOnly;
         MvxRecyclerView _recyclerReview;
         Font MainHeaderFont = FontFactory.GetFont(kPDF_Font_Name, 18, Font.BOLD, iTextSharp.text.BaseColor.Black);
         Font RowTextFont = FontFactory.GetFont(kPDF_Font_Name, 16, Font.NORMAL, iTextSharp.text.BaseColor.Black);
@@ -114,6 +115,12 @@ namespace ZenveZa.Droid.Views
                 // The command gets the PDF path. The mail itself is opened later, when an
                 // SACParameterMessage arrives through SendMailData.
                 ViewModel.SendReportCommand.Execute(path);
+            };
+            btn_SaveOnly = FindViewById<CustomButton>(Resource.Id.btn_SaveOnly);
+            btn_SaveOnly.Click += delegate
+            {
+                string path = GeneratePDF();
+                ViewModel.DoneCommand.Execute(path);
             };
             await Task.Delay(1000);
             SACCommonUtility.Instance.DismisProgressBar();
@@ -274,9 +281,9 @@ namespace ZenveZa.Droid.Views
                     Java.Util.Date dat = df.Parse(date);
                     Intent notificationIntent = new Intent(this, typeof(NotificationReceiver));
                     notificationIntent.PutExtra("id", parameter);
-                    // Request code 0 with UpdateCurrent means only one pending reminder exists:
-                    // each new alarm replaces the extras and the time of the previous one.
-                    PendingIntent pendingIntent = PendingIntent.GetBroadcast(this, 0, notificationIntent, PendingIntentFlags.UpdateCurrent);
+                    // A request code of its own per reminder keeps each order's alarm apart, as
+                    // the notification ids do.
+                    PendingIntent pendingIntent = PendingIntent.GetBroadcast(this, NotificationID.getID(), notificationIntent, PendingIntentFlags.UpdateCurrent);
                     Java.Util.Calendar calendar = Java.Util.Calendar.GetInstance(Java.Util.TimeZone.Default);
                     calendar.TimeInMillis = Android.OS.SystemClock.CurrentThreadTimeMillis();
                     calendar.Clear();

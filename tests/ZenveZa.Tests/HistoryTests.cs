@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Android.Content;
 using Android.StandIn;
 using Xunit;
 
@@ -50,6 +51,32 @@ namespace ZenveZa.Tests
             Assert.Equal("HomeView", AppOnDevice.Screen);
             Assert.Equal(1, AppOnDevice.ViewModel<LandingViewModel>().InspectionState);
             Assert.Empty(AppOnDevice.ViewModel<LandingViewModel>().AllOrders);
+        }
+
+        [Fact]
+        public void A_saved_only_order_is_mailed_again_from_history_with_its_pdf()
+        {
+            var jpeg = AppOnDevice.Jpeg();
+            AppOnDevice.StartWithProfile();
+            AppOnDevice.Go("P100");
+            AppOnDevice.PickupVehicle(jpeg);
+            Device.Tap("btn_Next");
+            Device.Tap("btn_SaveOnly");
+            Device.Answer("Ok");
+            if (AppOnDevice.Dialog != null) Device.Answer("Remind me later");
+            var pdf = Path.Combine(App.SDCardPath, "P100", "Pickup(P100).pdf");
+            Assert.True(File.Exists(pdf));
+            Assert.Equal(pdf, SACDBConnection.DbConnection.Table<InspectionsTable>().ToListAsync().Result.Single().PDFPath);
+
+            Device.Tap("ll_RightBtn");
+            Device.Menu("two");
+            Device.Tap("img_OrderMail");
+            Device.Back();
+            Device.Item("lst_orders", 0);
+            Device.Tap("ll_RightBtn");
+            Assert.Empty(Device.Errors);
+            Assert.Equal(Enumerable.Repeat("content://com.nortato.zenveza.fileprovider/external_files/Photos/P100/Pickup(P100).pdf", 2),
+                Device.LeftApp.OfType<Intent>().Where(i => i.Action == Intent.ActionSend).Select(i => i.GetParcelableExtra(Intent.ExtraStream).ToString()));
         }
 
         [Fact]

@@ -87,5 +87,24 @@ namespace ZenveZa.Tests
             Device.Alarm();
             Assert.True(Reminded());
         }
+
+        [Fact]
+        public void Each_saved_order_keeps_its_own_delivery_reminder()
+        {
+            var jpeg = AppOnDevice.Jpeg();
+            AppOnDevice.StartWithProfile();
+            foreach (var (orderId, days) in new[] { ("G1", 2), ("G2", 3) })
+            {
+                AppOnDevice.Go(orderId);
+                AppOnDevice.PickupVehicle(jpeg, deliveryInDays: days);
+                Device.Tap("btn_Next");
+                Device.Tap("btn_SaveOnly");
+                Device.Answer("Ok");
+                if (AppOnDevice.Dialog != null) Device.Answer("Remind me later");
+            }
+            Device.Alarm();
+            Assert.Equal(new[] { "G1", "G2" }.Select(id => "Today is the estimated delivery date for order id: " + id + " Don't forget to do a thorough inspection."),
+                Device.LeftApp.OfType<Notification>().Select(n => n.BigText));
+        }
     }
 }
