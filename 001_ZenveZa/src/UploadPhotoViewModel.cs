@@ -823,8 +823,8 @@ namespace ZenveZa
         }
 
         /// <summary>
-        /// Only edit mode clears the list first. In non-edit mode the rows are appended to whatever
-        /// the last vehicle already holds.
+        /// The vehicle's list is cleared first in both modes, as DoNextCommand does, so the rows
+        /// replace what the vehicle already holds.
         /// </summary>
         public void DoSaveAsDriftCommand()
         {
@@ -832,6 +832,10 @@ namespace ZenveZa
             if (_inspectionModel.IsEditMode == "true")
             {
                 _inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos.Clear();
+            }
+            else
+            {
+                _inspectionModel.VehicleInfo.Last()?.InspectionPhotos?.Clear();
             }
 
             AppendAllDeliveryInspectionPhotos(_allInspectionPhotosModel);

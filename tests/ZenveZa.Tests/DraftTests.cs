@@ -69,6 +69,29 @@ namespace ZenveZa.Tests
             Assert.Equal(new[] { "P300" }, AppOnDevice.ViewModel<OrderListViewModel>().AllOrders.Select(o => o.OrderId));
         }
 
+        [Fact]
+        public void Save_as_draft_after_going_back_from_the_vehicle_list_keeps_each_photo_once()
+        {
+            var jpeg = AppOnDevice.Jpeg();
+            AppOnDevice.StartWithProfile();
+            AppOnDevice.Go("P303");
+            AppOnDevice.VehicleDetails("Toyota", "Corolla", 5);
+            AppOnDevice.TakeAllSpots(jpeg);
+            Device.Tap("btn_Next");
+            Device.Answer("Ok");
+            Device.Back();
+            Device.Tap("btn_SaveAsDraft");
+            Device.Answer("Ok");
+            Assert.Equal(12, SACDBConnection.DbConnection.Table<InspectionPhotosTable>().CountAsync().Result);
+
+            Drafts();
+            Device.Item("lst_drafts", 0);
+            Device.Answer("Ok");
+            Device.Item("vehiclelist", 0);
+            Device.Tap("btn_Next");
+            Assert.Equal(12, AppOnDevice.ViewModel<UploadPhotoViewModel>().AllInspectionPhotosModel.Count);
+        }
+
         [Theory]
         [InlineData("Yes")]
         [InlineData("No")]
