@@ -792,12 +792,13 @@ namespace ZenveZa
 		public void DestroyCurrentStepData()
 		{
 			var filestore = Mvx.IoCProvider.Resolve<IMvxFileStore>();
-            // Order status 2 deletes the whole order folder. Otherwise only this screen's delivery
-            // files (InspectionType 1) are deleted, and pickup photos are left.
+            // Order status 2 deletes the whole order folder while no vehicle holds stored photo
+            // rows yet, and keeps it otherwise. Other statuses delete only this screen's delivery
+            // files (InspectionType 1), and pickup photos are left.
             if(_inspectionModel.OrderStatus == 2)
             {
             	var fileDirPath = Path.Combine(App.SDCardPath, _inspectionModel.OrderId);
-			    if (filestore.FolderExists(fileDirPath))
+			    if (filestore.FolderExists(fileDirPath) && !_inspectionModel.VehicleInfo.Any(v => v.InspectionPhotos?.Count > 0))
 			    {
 				    filestore.DeleteFolder(fileDirPath, true);
 			    }  

@@ -650,15 +650,15 @@ namespace ZenveZa
         }
 
         /// <summary>
-        /// Deletes the whole photo folder for this order, then passes the inspection state on
-        /// through the navigation ID. After this the instance has no model, and most members will
-        /// throw.
+        /// Deletes the whole photo folder for this order while no vehicle of it holds stored photo
+        /// rows yet (kept otherwise), then passes the inspection state on through the navigation
+        /// ID. After this the instance has no model, and most members will throw.
         /// </summary>
         public void DestroyCurrentStepData()
         {
             IMvxFileStore fileStore = Mvx.IoCProvider.Resolve<IMvxFileStore>();
             var pathToFolder = System.IO.Path.Combine(App.SDCardPath, _inspectionModel.OrderId);
-            if (fileStore.FolderExists(pathToFolder))
+            if (fileStore.FolderExists(pathToFolder) && !_inspectionModel.VehicleInfo.Any(v => v.InspectionPhotos?.Count > 0))
             {
                 fileStore.DeleteFolder(pathToFolder, true);
             }

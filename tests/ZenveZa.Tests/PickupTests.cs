@@ -32,6 +32,42 @@ namespace ZenveZa.Tests
         }
 
         [Fact]
+        public void Backing_out_of_a_photo_screen_deletes_the_folder_only_while_no_vehicle_holds_photos()
+        {
+            var jpeg = AppOnDevice.Jpeg();
+            AppOnDevice.StartWithProfile();
+            var folder = Path.Combine(App.SDCardPath, "P100");
+            void OnePhotoThenBack(string make)
+            {
+                AppOnDevice.VehicleDetails(make, "Civic", 5);
+                Device.Camera(jpeg);
+                if (AppOnDevice.Dialog != null) Device.Answer("Ok");
+                Device.Item("ll_Thumbnails", 0);
+                Device.Tap("btn_Capture");
+                Device.Back(); // from the next spot's hint
+                Device.Back();
+                Device.Answer("Yes");
+                Assert.Equal("VehicalInfoView", AppOnDevice.Screen);
+            }
+            AppOnDevice.Go("P100");
+            OnePhotoThenBack("Toyota");
+            Assert.False(Directory.Exists(folder));
+
+            AppOnDevice.PickupVehicle(jpeg);
+            Device.Tap("ll_RightBtn");
+            OnePhotoThenBack("Honda");
+            AppOnDevice.PickupVehicle(jpeg, "Honda", "Civic");
+            Device.Tap("btn_Next");
+            Device.Tap("btn_Send");
+            var rows = SACDBConnection.DbConnection.Table<InspectionPhotosTable>().ToListAsync().Result.Where(p => p.FilePath != null).ToList();
+            Assert.Equal(26, rows.Count);
+            Assert.All(rows, p => Assert.True(File.Exists(p.FilePath)));
+            var reader = new iTextSharp.text.pdf.PdfReader(Path.Combine(folder, "Pickup(P100).pdf"));
+            Assert.Equal(28, reader.NumberOfPages);
+            reader.Close();
+        }
+
+        [Fact]
         public void Vehicle_details_without_a_make_alert()
         {
             AppOnDevice.StartWithProfile();
