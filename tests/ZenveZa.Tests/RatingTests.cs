@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using Android.Content;
 using Android.StandIn;
 using Xunit;
 
@@ -19,8 +21,10 @@ namespace ZenveZa.Tests
             Assert.Equal("HomeView", AppOnDevice.Screen);
         }
 
-        [Fact]
-        public void A_saved_report_brings_the_prompt_once_per_app_version()
+        [Theory]
+        [InlineData("Review App")]
+        [InlineData("Remind me later")]
+        public void Review_app_opens_the_store_once_per_version_and_remind_me_later_asks_at_the_next_start(string answer)
         {
             var jpeg = AppOnDevice.Jpeg();
             var folder = AppOnDevice.StartWithProfile();
@@ -29,13 +33,15 @@ namespace ZenveZa.Tests
             SendReport("R1", jpeg);
             Assert.Equal(Prompt, AppOnDevice.Dialog.Title);
             var left = Device.LeftApp.Count;
-            Device.Answer("Review App");
-            // No store app on the device: the listing is not opened, nothing more leaves the app.
-            Assert.Equal(left, Device.LeftApp.Count);
-            Assert.Equal(Version.Parse(Device.VersionName), SACPreference.Instance.GetLastRatingVersion());
-            Assert.Equal(Device.VersionCode.ToString(), SACPreference.Instance.GetLastRatingBuildNumber());
+            Device.Answer(answer);
+            var review = answer == "Review App";
+            Assert.Equal(review ? new[] { "market://details?id=com.nortato.zenveza" } : new string[0],
+                Device.LeftApp.Skip(left).OfType<Intent>().Select(i => i.Data.ToString()));
+            Assert.Equal(review, SACPreference.Instance.GetLastRatingVersion() == Version.Parse(Device.VersionName));
 
             AppOnDevice.Start(folder);
+            Assert.Equal(!review, AppOnDevice.Dialog?.Title == Prompt);
+            if (!review) return;
             SendReport("R2", jpeg);
             Assert.True(SACPreference.Instance.IsRatingDateSet());
             Assert.Null(AppOnDevice.Dialog);

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Xml.Linq;
 using Android.App;
 using Android.Content;
@@ -46,8 +47,8 @@ namespace Android.StandIn
         public static int VersionCode { get; private set; }
         /// <summary>FileProvider authorities from the manifest, each with its paths file (Resources/xml), or null.</summary>
         public static readonly Dictionary<string, string> Providers = new Dictionary<string, string>();
-        /// <summary>Other apps' packages the device has (none: no store app, "com.android.vending").</summary>
-        public static readonly HashSet<string> InstalledApps = new HashSet<string>();
+        /// <summary>Other apps' packages the device has: the store app, so a market intent leaves the app.</summary>
+        public static readonly HashSet<string> InstalledApps = new HashSet<string> { "com.android.vending" };
         /// <summary>Permissions granted so far (the device grants each one asked for).</summary>
         public static readonly HashSet<string> Granted = new HashSet<string>();
         /// <summary>Exceptions the app let through (on Android each would end the app; here it goes on).</summary>
@@ -78,6 +79,7 @@ namespace Android.StandIn
             lock (LeftApp) LeftApp.Clear();
             lock (Alarms) Alarms.Clear();
             lock (PendingIntent.All) PendingIntent.All.Clear();
+            Volatile.Write(ref operations, 0); // what the earlier run awaited ended with its process
             Errors.Clear(); Channels.Clear(); receivers.Clear(); stack.Clear(); foreign.Clear(); Granted.Clear();
             CameraPicture = null; LastLocation = null; KeyboardShown = false; snapshot = new Activity[0];
             DataFolder = Directory.CreateDirectory(dataFolder).FullName;

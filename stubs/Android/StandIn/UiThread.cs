@@ -76,8 +76,8 @@ namespace Android.StandIn
             if (bad != null) throw bad;
         }
 
-        /// <summary>Waits until the UI queue is empty, no async-void operation of the UI context is running,
-        /// no thread-pool work is queued or finishing and no timer (Task.Delay) is pending beyond the baseline,
+        /// <summary>Waits until the UI queue is empty, no async-void operation of the UI context is running
+        /// (unless a dialog is open: it may await the user's answer), no thread-pool work is queued or finishing and no timer (Task.Delay) is pending beyond the baseline,
         /// all for a short while; at most timeoutMs. A timer left pending for 5 s with nothing else going on
         /// counts as part of the baseline from then on.</summary>
         public static bool WaitIdle(int timeoutMs = 15000)
@@ -90,7 +90,7 @@ namespace Android.StandIn
             while (true)
             {
                 long exec = Interlocked.Read(ref executed), completed = ThreadPool.CompletedWorkItemCount, timers = Timer.ActiveCount;
-                bool calm = queue.Count == 0 && Volatile.Read(ref busy) == 0 && Volatile.Read(ref operations) <= 0
+                bool calm = queue.Count == 0 && Volatile.Read(ref busy) == 0 && (Volatile.Read(ref operations) <= 0 || Dialogs.Count > 0)
                     && ThreadPool.PendingWorkItemCount == 0 && exec == lastExecuted && completed == lastCompleted;
                 if (timers != lastTimers || !calm) timersSteady.Restart();
                 if (!calm) quietFor.Restart();

@@ -78,9 +78,8 @@ namespace ZenveZa.Services.Impl
 
         private async Task<bool> OnAppUpdateAvailable(AppUpdateManifest updateVersion)
         {
-            // The version, build and date are stored only if the view was shown, so the user is
-            // asked again until it succeeds; removing the date means a new one must be set before
-            // the next prompt.
+            // The version and build are stored, and the date removed, only when the user chose to
+            // review; "Remind me later" keeps the date, so a later start asks again.
             bool ratingShown = await IPlatformTools.DisplayAppRatingView();
             if (ratingShown)
             {

@@ -20,7 +20,6 @@ namespace ZenveZa.Droid.Services
     /// </summary>
     internal class PlatformService : IPlatformService
     {
-        bool isSuccess = true;
         /// <summary>
         /// Parses VersionName, so a version name that is not in dotted numeric form makes
         /// Version.Parse throw.
@@ -30,12 +29,11 @@ namespace ZenveZa.Droid.Services
         public string BuildNumber => Application.Context.PackageManager.GetPackageInfo(Application.Context.PackageName, 0).VersionCode.ToString();
 
         /// <summary>
-        /// Returns before the user answers, so the result is the isSuccess value left by earlier
-        /// prompts, not this prompt's choice.
+        /// Completes with the user's answer: true for "Review App", false for "Remind me later".
         /// </summary>
         public Task<bool> DisplayAppRatingView()
         {
-           
+            var answer = new TaskCompletionSource<bool>();
             Action<bool> action = async (result) =>
             {
                 if (result)
@@ -44,19 +42,15 @@ namespace ZenveZa.Droid.Services
                    // activity is marshalled onto it.
                    MainThread.BeginInvokeOnMainThread(() => 
                    {
-                       isSuccess = true;
                        OpenAppStore();
                    });
                 }
-                else
-                    isSuccess = true;
+                System.Console.WriteLine("App Rater:" + result);
+                answer.TrySetResult(result);
             };
 
-            // Does not await, so the method returns as soon as the alert is shown.
             SACCommonUtility.DisplayAlertWithActionAsync(message: null, "Could you take a minute to Review this app?", "Remind me later", "Review App", action);
-            
-            System.Console.WriteLine("App Rater:"+isSuccess);
-            return Task.FromResult(isSuccess);
+            return answer.Task;
         }
 
         public bool IsMailAccountConfigured() => true;
