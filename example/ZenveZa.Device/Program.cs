@@ -9,7 +9,7 @@ using Device = global::Android.StandIn.Device;
 
 public static class Program
 {
-    const string Help = "inputs: screen | type <viewId> <text> | tap <viewId> | item <viewId> <position> | menu <itemId> | "
+    const string Help = "inputs: screen | type <viewId> <text> | tap <viewId> [<row>] | item <viewId> <position> | menu <itemId> | "
         + "answer <button text> | date <yyyy-mm-dd> | camera [<jpeg path>] | gps <lat> <lon> | alarm | back | quit";
 
     public static int Main(string[] args)
@@ -48,7 +48,7 @@ public static class Program
         {
             case "screen": break;
             case "type": Device.Type(parts[0], parts.Length > 1 ? parts[1] : ""); break;
-            case "tap": Device.Tap(parts[0]); break;
+            case "tap": Device.Tap(parts[0], parts.Length > 1 ? int.Parse(parts[1], d) : null); break;
             case "item": Device.Item(parts[0], int.Parse(parts[1], d)); break;
             case "menu": Device.Menu(parts[0]); break;
             case "answer": Device.Answer(rest); break;

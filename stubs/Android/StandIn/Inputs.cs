@@ -23,11 +23,19 @@ namespace Android.StandIn
             field.Text = text;
         });
 
-        /// <summary>Taps the view with that id: PerformClick (its Click event and click listener); a view that
-        /// takes no click passes it up, as a touch does: to the row of a list (item click) or a clickable parent.</summary>
-        public static void Tap(string idName) => Run(() =>
+        /// <summary>Taps the view with that id (given a row, the one inside row `row`, from 0, of the list that
+        /// holds it): PerformClick (its Click event and click listener); a view that takes no click passes it
+        /// up, as a touch does: to the row of a list (item click) or a clickable parent.</summary>
+        public static void Tap(string idName, int? row = null) => Run(() =>
         {
             var view = ShownView(idName);
+            if (row != null)
+            {
+                var list = view.Parent as View;
+                while (list != null && !(list is AdapterView)) list = list.Parent as View;
+                view = (list as AdapterView)?.GetChildAt(row.Value)?.FindViewById(view.Id)
+                    ?? throw new DeviceInputException("no " + idName + " in row " + row + " of a list");
+            }
             for (View child = null; view != null; child = view, view = view.Parent as View)
             {
                 if (child != null && view is AdapterView list)
