@@ -79,7 +79,6 @@ namespace Android.StandIn
             lock (LeftApp) LeftApp.Clear();
             lock (Alarms) Alarms.Clear();
             lock (PendingIntent.All) PendingIntent.All.Clear();
-            Volatile.Write(ref operations, 0); // what the earlier run awaited ended with its process
             Errors.Clear(); Channels.Clear(); receivers.Clear(); stack.Clear(); foreign.Clear(); Granted.Clear();
             CameraPicture = null; LastLocation = null; KeyboardShown = false; snapshot = new Activity[0];
             DataFolder = Directory.CreateDirectory(dataFolder).FullName;
@@ -108,6 +107,7 @@ namespace Android.StandIn
             Run(() =>
             {
                 lock (Dialogs) Dialogs.Clear();
+                Volatile.Write(ref operations, 0); // what the app awaited ends with its process
                 foreign.Clear();
                 foreach (var a in stack.AsEnumerable().Reverse().ToList())
                 {

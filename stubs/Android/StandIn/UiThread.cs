@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -77,7 +78,7 @@ namespace Android.StandIn
         }
 
         /// <summary>Waits until the UI queue is empty, no async-void operation of the UI context is running
-        /// (unless a dialog is open: it may await the user's answer), no thread-pool work is queued or finishing and no timer (Task.Delay) is pending beyond the baseline,
+        /// (unless a dialog with buttons is open: it may await the user's answer), no thread-pool work is queued or finishing and no timer (Task.Delay) is pending beyond the baseline,
         /// all for a short while; at most timeoutMs. A timer left pending for 5 s with nothing else going on
         /// counts as part of the baseline from then on.</summary>
         public static bool WaitIdle(int timeoutMs = 15000)
@@ -90,7 +91,7 @@ namespace Android.StandIn
             while (true)
             {
                 long exec = Interlocked.Read(ref executed), completed = ThreadPool.CompletedWorkItemCount, timers = Timer.ActiveCount;
-                bool calm = queue.Count == 0 && Volatile.Read(ref busy) == 0 && (Volatile.Read(ref operations) <= 0 || Dialogs.Count > 0)
+                bool calm = queue.Count == 0 && Volatile.Read(ref busy) == 0 && (Volatile.Read(ref operations) <= 0 || AwaitsAnswer)
                     && ThreadPool.PendingWorkItemCount == 0 && exec == lastExecuted && completed == lastCompleted;
                 if (timers != lastTimers || !calm) timersSteady.Restart();
                 if (!calm) quietFor.Restart();
@@ -109,6 +110,8 @@ namespace Android.StandIn
                 Thread.Sleep(5);
             }
         }
+
+        static bool AwaitsAnswer { get { lock (Dialogs) return Dialogs.Any(d => d.Buttons.Count > 0); } }
 
         /// <summary>Runs app code; an exception it lets through is a crash: recorded in Errors and told on standard error.</summary>
         static void Guard(Action action)
