@@ -78,8 +78,9 @@ namespace Android.StandIn
         }
 
         /// <summary>Waits until the UI queue is empty, no async-void operation of the UI context is running
-        /// (unless a dialog with buttons is open: it may await the user's answer), no thread-pool work is queued or finishing and no timer (Task.Delay) is pending beyond the baseline,
-        /// all for a short while; at most timeoutMs. A timer left pending for 5 s with nothing else going on
+        /// (beyond one for each open dialog with buttons, which may await the user's answer), no thread-pool
+        /// work is queued or finishing and no timer (Task.Delay) is pending beyond the baseline, all for a
+        /// short while; at most timeoutMs. A timer left pending for 5 s with nothing else going on
         /// counts as part of the baseline from then on.</summary>
         public static bool WaitIdle(int timeoutMs = 15000)
         {
@@ -91,7 +92,7 @@ namespace Android.StandIn
             while (true)
             {
                 long exec = Interlocked.Read(ref executed), completed = ThreadPool.CompletedWorkItemCount, timers = Timer.ActiveCount;
-                bool calm = queue.Count == 0 && Volatile.Read(ref busy) == 0 && (Volatile.Read(ref operations) <= 0 || AwaitsAnswer)
+                bool calm = queue.Count == 0 && Volatile.Read(ref busy) == 0 && Volatile.Read(ref operations) <= AnswerableDialogs
                     && ThreadPool.PendingWorkItemCount == 0 && exec == lastExecuted && completed == lastCompleted;
                 if (timers != lastTimers || !calm) timersSteady.Restart();
                 if (!calm) quietFor.Restart();
@@ -111,7 +112,7 @@ namespace Android.StandIn
             }
         }
 
-        static bool AwaitsAnswer { get { lock (Dialogs) return Dialogs.Any(d => d.Buttons.Count > 0); } }
+        static int AnswerableDialogs { get { lock (Dialogs) return Dialogs.Count(d => d.Buttons.Count > 0); } }
 
         /// <summary>Runs app code; an exception it lets through is a crash: recorded in Errors and told on standard error.</summary>
         static void Guard(Action action)
