@@ -761,15 +761,7 @@ namespace ZenveZa
             var validationModel = new UploadPhotoValidators();
             if (validationModel.Validate(_allInspectionPhotosModel))
             {
-                if (_inspectionModel.IsEditMode == "true")
-                {
-                    _inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos.Clear();
-                }
-                else
-                {
-                    var vehicleInfo = _inspectionModel.VehicleInfo.Last();
-                    vehicleInfo?.InspectionPhotos?.Clear();
-                }
+                ClearVehiclePhotos();
                 AppendAllDeliveryInspectionPhotos(_allInspectionPhotosModel);
                 Mvx.IoCProvider.Resolve<INavigationParameter>().Parameter = _inspectionModel;
                 navigationSVC.Navigate<VehicleListViewModel>();
@@ -777,6 +769,23 @@ namespace ZenveZa
             else
             {
                 ShowAlert(validationModel.Title, validationModel.ErrorMessage);
+            }
+        }
+
+        /// <summary>
+        /// Clears the photo rows of this screen's vehicle: VehicleInfo[EditItemId] in edit mode,
+        /// otherwise the last vehicle.
+        /// </summary>
+        void ClearVehiclePhotos()
+        {
+            if (_inspectionModel.IsEditMode == "true")
+            {
+                _inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos.Clear();
+            }
+            else
+            {
+                var vehicleInfo = _inspectionModel.VehicleInfo.Last();
+                vehicleInfo?.InspectionPhotos?.Clear();
             }
         }
 
@@ -823,21 +832,13 @@ namespace ZenveZa
         }
 
         /// <summary>
-        /// The vehicle's list is cleared first in both modes, as DoNextCommand does, so the rows
-        /// replace what the vehicle already holds.
+        /// The vehicle's list is cleared first, as DoNextCommand does, so the rows replace what the
+        /// vehicle already holds.
         /// </summary>
         public void DoSaveAsDriftCommand()
         {
             _inspectionModel.SaveAsDraftStatus = (int)DraftStatus.SaveAsDraft;
-            if (_inspectionModel.IsEditMode == "true")
-            {
-                _inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos.Clear();
-            }
-            else
-            {
-                _inspectionModel.VehicleInfo.Last()?.InspectionPhotos?.Clear();
-            }
-
+            ClearVehiclePhotos();
             AppendAllDeliveryInspectionPhotos(_allInspectionPhotosModel);
             SaveAsDraftToDatabase(_inspectionModel);
         }
