@@ -28,6 +28,19 @@ namespace ZenveZa.Tests
             return jpeg;
         }
 
+        /// <summary>A new delivery-only order from the delivery tab, its vehicle given; ends on the
+        /// delivery photo screen.</summary>
+        static string DeliveryOnlyToPhotos(string orderId)
+        {
+            var jpeg = AppOnDevice.Jpeg();
+            AppOnDevice.StartWithProfile();
+            Device.Tap("btn_Delivery");
+            AppOnDevice.Go(orderId);
+            AppOnDevice.VehicleDetails("Ford", "Focus", 0);
+            Assert.Equal("DeliveryUploadPhotoView", AppOnDevice.Screen);
+            return jpeg;
+        }
+
         static InspectionsTable Stored(string orderId) =>
             SACDBConnection.DbConnection.Table<InspectionsTable>().ToListAsync().Result.Single(i => i.OrderId == orderId);
 
@@ -63,11 +76,7 @@ namespace ZenveZa.Tests
         [Fact]
         public void No_to_a_note_after_a_delivery_photo_opens_the_next_spot()
         {
-            var jpeg = AppOnDevice.Jpeg();
-            AppOnDevice.StartWithProfile();
-            Device.Tap("btn_Delivery");
-            AppOnDevice.Go("D201");
-            AppOnDevice.VehicleDetails("Ford", "Focus", 0);
+            var jpeg = DeliveryOnlyToPhotos("D201");
             Device.Camera(jpeg);
             if (AppOnDevice.Dialog != null) Device.Answer("Ok");
             Device.Item("grid", 0);
@@ -89,12 +98,7 @@ namespace ZenveZa.Tests
         [Fact]
         public void A_delivery_only_order_is_stored_with_status_2()
         {
-            var jpeg = AppOnDevice.Jpeg();
-            AppOnDevice.StartWithProfile();
-            Device.Tap("btn_Delivery");
-            AppOnDevice.Go("D200");
-            AppOnDevice.VehicleDetails("Ford", "Focus", 0);
-            Assert.Equal("DeliveryUploadPhotoView", AppOnDevice.Screen);
+            var jpeg = DeliveryOnlyToPhotos("D200");
             AppOnDevice.TakeAllDeliverySpots(jpeg);
             Device.Tap("btn_Next");
             Assert.Equal("VehicleListView", AppOnDevice.Screen);
