@@ -38,6 +38,7 @@ namespace ZenveZa.Tests
             Assert.Equal(review ? new[] { "market://details?id=com.nortato.zenveza" } : new string[0],
                 Device.LeftApp.Skip(left).OfType<Intent>().Select(i => i.Data.ToString()));
             Assert.Equal(review, SACPreference.Instance.GetLastRatingVersion() == Version.Parse(Device.VersionName));
+            Assert.Equal(review, SACPreference.Instance.GetLastRatingBuildNumber() == Device.VersionCode.ToString());
 
             AppOnDevice.Start(folder);
             Assert.Equal(!review, AppOnDevice.Dialog?.Title == Prompt);
