@@ -73,20 +73,15 @@ namespace ZenveZa.Droid.Views
             var fileUri = FileProvider.GetUriForFile(this, fileProviderAuthority, file);
 
             // Create formatted subject for PDF
-            var fileNameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(aPDFPath).Split('(');
+            var fileNameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(aPDFPath).Split(new[] { '(' }, 2);
             string strsub = "";
             if (fileNameWithoutExtension.Length > 1)
             {
                 string strtype = "";
-                int _lastIndex = fileNameWithoutExtension[1].IndexOf(')');
+                int _lastIndex = fileNameWithoutExtension[1].LastIndexOf(')');
                 if (_lastIndex != -1)
                 {
                     strtype = fileNameWithoutExtension[1].Remove(_lastIndex, 1);
-                }
-                int _firstIndex = fileNameWithoutExtension[1].IndexOf('(');
-                if (_firstIndex != -1)
-                {
-                    strtype = fileNameWithoutExtension[1].Remove(_firstIndex, 1);
                 }
                 strsub = fileNameWithoutExtension[0] + " photos - " + strtype;
             }

@@ -58,13 +58,13 @@ namespace ZenveZa.Tests
         {
             var jpeg = AppOnDevice.Jpeg();
             AppOnDevice.StartWithProfile();
-            AppOnDevice.Go("P100");
+            AppOnDevice.Go("P100(1)");
             AppOnDevice.PickupVehicle(jpeg);
             Device.Tap("btn_Next");
             Device.Tap("btn_SaveOnly");
             Device.Answer("Ok");
             if (AppOnDevice.Dialog != null) Device.Answer("Remind me later");
-            var pdf = Path.Combine(App.SDCardPath, "P100", "Pickup(P100).pdf");
+            var pdf = Path.Combine(App.SDCardPath, "P100(1)", "Pickup(P100(1)).pdf");
             Assert.True(File.Exists(pdf));
             Assert.Equal(pdf, SACDBConnection.DbConnection.Table<InspectionsTable>().ToListAsync().Result.Single().PDFPath);
 
@@ -75,8 +75,11 @@ namespace ZenveZa.Tests
             Device.Item("lst_orders", 0);
             Device.Tap("ll_RightBtn");
             Assert.Empty(Device.Errors);
-            Assert.Equal(Enumerable.Repeat("content://com.nortato.zenveza.fileprovider/external_files/Photos/P100/Pickup(P100).pdf", 2),
+            Assert.Equal(Enumerable.Repeat("content://com.nortato.zenveza.fileprovider/external_files/Photos/P100(1)/Pickup(P100(1)).pdf", 2),
                 Device.LeftApp.OfType<Intent>().Where(i => i.Action == Intent.ActionSend).Select(i => i.GetParcelableExtra(Intent.ExtraStream).ToString()));
+            // The copy number stays in the subject, from the history row as from the review.
+            Assert.Equal(Enumerable.Repeat("Pickup photos - P100(1)", 2),
+                Device.LeftApp.OfType<Intent>().Where(i => i.Action == Intent.ActionSend).Select(i => i.GetStringExtra(Intent.ExtraSubject)));
         }
 
         [Fact]
