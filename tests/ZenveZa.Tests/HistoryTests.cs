@@ -75,11 +75,11 @@ namespace ZenveZa.Tests
             Device.Item("lst_orders", 0);
             Device.Tap("ll_RightBtn");
             Assert.Empty(Device.Errors);
+            var mails = Device.LeftApp.OfType<Intent>().Where(i => i.Action == Intent.ActionSend).ToList();
             Assert.Equal(Enumerable.Repeat("content://com.nortato.zenveza.fileprovider/external_files/Photos/P100(1)/Pickup(P100(1)).pdf", 2),
-                Device.LeftApp.OfType<Intent>().Where(i => i.Action == Intent.ActionSend).Select(i => i.GetParcelableExtra(Intent.ExtraStream).ToString()));
+                mails.Select(i => i.GetParcelableExtra(Intent.ExtraStream).ToString()));
             // The copy number stays in the subject, from the history row as from the review.
-            Assert.Equal(Enumerable.Repeat("Pickup photos - P100(1)", 2),
-                Device.LeftApp.OfType<Intent>().Where(i => i.Action == Intent.ActionSend).Select(i => i.GetStringExtra(Intent.ExtraSubject)));
+            Assert.Equal(Enumerable.Repeat("Pickup photos - P100(1)", 2), mails.Select(i => i.GetStringExtra(Intent.ExtraSubject)));
         }
 
         [Fact]
