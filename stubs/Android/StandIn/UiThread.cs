@@ -105,7 +105,8 @@ namespace Android.StandIn
                 }
                 if (total.ElapsedMilliseconds > timeoutMs)
                 {
-                    Console.Error.WriteLine("device: the app is still busy after " + timeoutMs / 1000 + " s; going on");
+                    Console.Error.WriteLine("device: the app is still busy after " + timeoutMs / 1000 + " s; going on (queued " + queue.Count + ", awaited " + operations
+                        + ", thread-pool work " + ThreadPool.PendingWorkItemCount + ", timers " + timers + " over " + timerBaseline + ")");
                     return false;
                 }
                 Thread.Sleep(5);
