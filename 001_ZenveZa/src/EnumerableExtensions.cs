@@ -67,7 +67,7 @@ namespace ZenveZa
                 }
                 i++;
             }
-            return source.Current;
+            return null;
         }
 
 

@@ -8,9 +8,6 @@ namespace ZenveZa
     {
         [PrimaryKey,AutoIncrement]
         public int InspectionPhotoId { get; set; }
-        /// <summary>
-        /// Not filled for rows copied by MigrateDatabase, which leaves this column NULL.
-        /// </summary>
         [ForeignKey(typeof(InspectionsTable))]
         public int InspectionId { get; set; }
 

@@ -381,7 +381,9 @@ namespace ZenveZa
                     if (InspectionState == (int)InspectionTypes.Pickup || CurrOrderStatus == (int)InspectionStatus.Delivery || CurrOrderStatus == (int)InspectionStatus.Complete)
                     {
                         // The OrderId setter writes the new id into _inspectionModel before
-                        // InsertInspectionDetail reads it.
+                        // InsertInspectionDetail reads it; a pending record from an earlier Go is
+                        // dropped, as for a new order.
+                        _pendingInspModel = null;
                         OrderId = await GetNewIncrementalOrderIdFrom(_inspectionModel.OrderId);
                         await InsertInspectionDetail(CurrOrderStatus);
                         SACCommonUtility.Instance.DismisProgressBar();
@@ -456,9 +458,9 @@ namespace ZenveZa
         }
 
         /// <summary>
-        /// Takes the copy number only from the first row of a LIKE "id%" query sorted by OrderId in
-        /// descending order. The sort compares text, so "A12(9)" comes before "A12(10)", and ids
-        /// such as "A123" also match the prefix.
+        /// Takes the highest copy number among the rows of a LIKE "id%" query that are the id itself
+        /// or the id with a "(n)" suffix; longer ids such as "A123" also match the prefix and are
+        /// skipped.
         /// </summary>
         private async Task<int> GetCurrentMaxNumberOfDuplicateOrder(string orderId)
         {
@@ -470,9 +472,12 @@ namespace ZenveZa
             {
                 foreach (var record in rawRecord)
                 {
+                    if (Regex.Replace(record.OrderId, regexOfFetchOrderId, "").Trim() != orderId)
+                    {
+                        continue;
+                    }
                     var duplicateNumber = GetCurrentDuplicateOrderNumberFromOrderId(record.OrderId);
-                    maxOrderId = duplicateNumber;
-                    break;
+                    maxOrderId = Math.Max(maxOrderId, duplicateNumber);
                 }
             }
 

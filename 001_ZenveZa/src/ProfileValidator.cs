@@ -14,6 +14,7 @@ namespace ZenveZa
         /// <param name="_userProfielModel">User profiel model.</param>
         public bool Validate(UserProfileTable _userProfielModel)
         {
+            ErrorMessage = null;
             if (string.IsNullOrWhiteSpace(_userProfielModel.FirstName))
             {
                 ErrorMessage = "Validator_Profile_EmptyFirstName";

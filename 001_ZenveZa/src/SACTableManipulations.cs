@@ -358,17 +358,13 @@ namespace ZenveZa
         }
         public void MigrateDatabase(string databasePath)
         {
-            var conn = new SQLiteConnection(databasePath, storeDateTimeAsTicks: true);
+            using var conn = new SQLiteConnection(databasePath, storeDateTimeAsTicks: true);
 
             // A fresh or never-migrated database reports 0.
             var version = conn.ExecuteScalar<int>("pragma user_version");
 
             if (version == 0)
             {
-                // The version is set before the transaction, so if the copy fails the migration is
-                // not retried on the next launch.
-                conn.Execute("pragma user_version=1");
-
                 conn.RunInTransaction(() =>
                 {
                     conn.Execute("PRAGMA foreign_keys = OFF");
@@ -393,12 +389,12 @@ namespace ZenveZa
                                  ", CreatedDate bigint " +
                                  ")");
 
-                    // InspectionId is not copied, so migrated photos keep it NULL. The inner join
-                    // drops photos whose inspection has no vehicle, and duplicates a photo for
-                    // each vehicle on the same inspection.
+                    // Each photo keeps its inspection and goes to the first vehicle of it, or to
+                    // none when the inspection has no vehicle.
                     conn.Execute("INSERT INTO InspectionPhotosTable " +
                                  "(InspectionPhotoId," +
                                  "VehicleId," +
+                                 "InspectionId," +
                                  "LocationName," +
                                  "LocationType," +
                                  "PhotoDate," +
@@ -414,7 +410,8 @@ namespace ZenveZa
                                  "CreatedDate) " +
                                  "Select " +
                                  "i.InspectionPhotoId, " +
-                                 "v.VehicleId, " +
+                                 "min(v.VehicleId), " +
+                                 "i.InspectionId, " +
                                  "i.LocationName, " +
                                  "i.LocationType, " +
                                  "i.PhotoDate, " +
@@ -427,12 +424,15 @@ namespace ZenveZa
                                  "i.State, " +
                                  "i.InspectionType, " +
                                  "i.ModifiedDate, " +
-                                 "i.CreatedDate  from InspectionPhotosTableTemp as i join VehicleInfoTable as v on v.InspectionId = i.InspectionId");
+                                 "i.CreatedDate  from InspectionPhotosTableTemp as i left join VehicleInfoTable as v on v.InspectionId = i.InspectionId group by i.InspectionPhotoId");
 
                     // The old table is dropped only after its rows have been copied into the new
                     // one.
                     conn.Execute("DROP TABLE InspectionPhotosTableTemp");
                     conn.Execute("PRAGMA foreign_keys = ON");
+                    // Set with the copy, so a failed copy leaves version 0 and is retried on the
+                    // next launch.
+                    conn.Execute("pragma user_version=1");
                 });
             }
         }

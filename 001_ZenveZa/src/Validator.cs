@@ -38,7 +38,7 @@ namespace ZenveZa
         public bool ValidateEmail(string emailAddress)
         {
             string email = emailAddress;
-            Regex regex = new Regex("^([\\w\\.\\-]+)@([\\w\\-]+)((\\.(\\w){2,3})+)$");
+            Regex regex = new Regex("^([\\w\\.\\-]+)@([\\w\\-]+)((\\.(\\w){2,})+)$");
             Match match = regex.Match(email);
             return match.Success;
         }

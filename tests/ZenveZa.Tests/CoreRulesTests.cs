@@ -85,6 +85,26 @@ namespace ZenveZa.Tests
         }
 
         [Fact]
+        public void A_profile_validator_checked_again_forgets_its_last_error()
+        {
+            var validator = new ProfileValidator();
+            Assert.False(validator.Validate(new UserProfileTable { LastName = "Doe" }));
+            Assert.True(validator.Validate(new UserProfileTable { FirstName = "John", LastName = "Doe" }));
+        }
+
+        [Fact]
+        public void A_list_cleared_of_its_items_no_longer_reports_their_changes()
+        {
+            var cell = new InspectionPhotosViewModel();
+            var cells = new ZenveZa.Helpers.TrulyObservableCollection<InspectionPhotosViewModel> { cell };
+            cells.Clear();
+            var changes = 0;
+            cells.CollectionChanged += (sender, e) => changes++;
+            cell.FilePath = "/p/1.Jpeg";
+            Assert.Equal(0, changes);
+        }
+
+        [Fact]
         public void Rating_version_round_trips_through_the_preferences()
         {
             Android.StandIn.Device.DataFolder = NewFolder();

@@ -74,6 +74,20 @@ namespace ZenveZa.Tests
         }
 
         [Fact]
+        public void A_pending_pickup_of_two_vehicles_lists_them_undone_before_their_delivery_photos()
+        {
+            AppOnDevice.StartWithProfile();
+            var p100 = new InspectionsTable { OrderId = "P100", FullOrderName = "Pickup - P100", CarrierInfo = new CarrierInfoTable(),
+                VehicleInfo = new[] { "Focus", "Fiesta" }.Select(model => new VehicleInfoTable { Make = "Ford", Model = model,
+                    InspectionPhotos = Enumerable.Range(1, 12).Select(spot => new InspectionPhotosTable { LocationType = spot, FilePath = $"/p/{spot}.Jpeg" }).ToList() }).ToList() };
+            Assert.True(SACTableManipulations.Instance.InsertDataWithChildren<InspectionsTable>(p100).Result);
+            Device.Tap("btn_Delivery");
+            Device.Item("ll_AllOrders", 0);
+            Assert.Equal("VehicleListView", AppOnDevice.Screen);
+            Assert.All(AppOnDevice.ViewModel<ZenveZa.ViewModels.VehicleListViewModel>().AllVehiclesList, v => Assert.False(v.IsPhotoSelectionCompleted));
+        }
+
+        [Fact]
         public void No_to_a_note_after_a_delivery_photo_opens_the_next_spot()
         {
             var jpeg = DeliveryOnlyToPhotos("D201");
@@ -102,6 +116,7 @@ namespace ZenveZa.Tests
             AppOnDevice.TakeAllDeliverySpots(jpeg);
             Device.Tap("btn_Next");
             Assert.Equal("VehicleListView", AppOnDevice.Screen);
+            Assert.True(AppOnDevice.ViewModel<ZenveZa.ViewModels.VehicleListViewModel>().AllVehiclesList.Single().IsPhotoSelectionCompleted);
             Device.Answer("Ok");
             Device.Tap("btn_Next");
             Assert.Equal("ReviewView", AppOnDevice.Screen);

@@ -23,6 +23,22 @@ namespace ZenveZa.Tests
         }
 
         [Fact]
+        public void A_database_of_version_0_keeps_each_photo_with_its_inspection_and_one_vehicle()
+        {
+            var folder = AppOnDevice.NewFolder();
+            using (var db = new SQLiteConnection(Path.Combine(Directory.CreateDirectory(Path.Combine(folder, "files")).FullName, AppSettings.DatabseName())))
+            {
+                db.CreateTable<VehicleInfoTable>();
+                db.CreateTable<InspectionPhotosTable>();
+                db.InsertAll(new[] { new VehicleInfoTable { InspectionId = 1, Make = "Ford", Model = "Focus" }, new VehicleInfoTable { InspectionId = 1, Make = "Ford", Model = "Fiesta" } });
+                db.InsertAll(new[] { new InspectionPhotosTable { InspectionId = 1, FilePath = "/p/1.Jpeg" }, new InspectionPhotosTable { InspectionId = 2, FilePath = "/p/2.Jpeg" } });
+            }
+            AppOnDevice.Start(folder);
+            var photos = SACDBConnection.DbConnection.Table<InspectionPhotosTable>().ToListAsync().Result;
+            Assert.Equal(new[] { (1, 1), (2, 0) }, photos.OrderBy(p => p.InspectionId).Select(p => (p.InspectionId, p.VehicleId)));
+        }
+
+        [Fact]
         public void A_new_user_saves_a_profile_and_a_returning_user_lands_and_edits_it()
         {
             var folder = AppOnDevice.StartWithProfile();

@@ -48,6 +48,16 @@ namespace ZenveZa.Helpers
             }
         }
 
+        // Clear raises Reset without old items, so the items are unhooked here first.
+        protected override void ClearItems()
+        {
+            foreach (var item in Items)
+            {
+                item.PropertyChanged -= ItemPropertyChanged;
+            }
+            base.ClearItems();
+        }
+
         private void ItemPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // Old and new item are the same object; the index comes from IndexOf, so a duplicate

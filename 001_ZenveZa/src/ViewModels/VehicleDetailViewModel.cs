@@ -78,7 +78,7 @@ namespace ZenveZa.ViewModels
             set
             {
                 _vehicleInfoTable.FullVehicleName = value;
-                RaisePropertyChangedEvent("FullVehicleName");
+                RaisePropertyChanged(() => FullVehicleName);
             }
         }
         public string PickupDate
@@ -172,8 +172,8 @@ namespace ZenveZa.ViewModels
                 _vehicleInfoTable.InspectionPhotos = value;
                 // Counts only pickup-stage exterior or interior photos that have a file path.
                 // Other cell types and slots without a file are ignored. The query runs lazily at
-                // the Count() calls below, against the list just stored.
-                var pickupPhotos = _vehicleInfoTable.InspectionPhotos.Where(inspectionPhtoModel =>
+                // the Count() calls below, against the list just stored; a null list is not queried.
+                var pickupPhotos = _vehicleInfoTable.InspectionPhotos?.Where(inspectionPhtoModel =>
                 {
                     if (inspectionPhtoModel.InspectionType == (int)InspectionTypes.Pickup)
                     {
@@ -186,7 +186,7 @@ namespace ZenveZa.ViewModels
                 });
 
                 // The same filter, for the delivery stage.
-                var deliveryPhotos = _vehicleInfoTable.InspectionPhotos.Where(inspectionPhtoModel =>
+                var deliveryPhotos = _vehicleInfoTable.InspectionPhotos?.Where(inspectionPhtoModel =>
                 {
                     if (inspectionPhtoModel.InspectionType == (int)InspectionTypes.Delivery)
                     {
@@ -209,11 +209,11 @@ namespace ZenveZa.ViewModels
                 {
                     IsPhotoSelectionCompleted = true;
                 }
-                else if (value != null && deliveryPhotos.Count() >= 12 && _parent != null && _parent.OrderStatus == (int)InspectionStatus.Pickup)
+                else if (value != null && deliveryPhotos.Count() >= 12 && _parent != null && _parent.OrderStatus == (int)InspectionStatus.Delivery)
                 {
                     IsPhotoSelectionCompleted = true;
                 }
-                else if (value != null && pickupPhotos.Count() >= 12 && _parent != null && _parent.OrderStatus == (int)InspectionStatus.PendingDelivery)
+                else if (value != null && deliveryPhotos.Count() >= 12 && _parent != null && _parent.OrderStatus == (int)InspectionStatus.PendingDelivery)
                 {
                     IsPhotoSelectionCompleted = true;
                 }
@@ -242,7 +242,7 @@ namespace ZenveZa.ViewModels
             set
             {
                 _vehicleInfoTable.InspectionId = value;
-                RaisePropertyChangedEvent("InspectionId");
+                RaisePropertyChanged(() => InspectionId);
             }
         }
         public string OrderId
@@ -254,7 +254,7 @@ namespace ZenveZa.ViewModels
             set
             {
                 _orderId = value;
-                RaisePropertyChangedEvent("IsLandingScreen");
+                RaisePropertyChanged(() => OrderId);
             }
         }
 
