@@ -145,8 +145,8 @@ namespace ZenveZa.Droid.Views
         }
 
         /// <summary>
-        /// Walks forward through location types until one has a photo cell; it recurses without a
-        /// bound, so a position past the last photo never returns.
+        /// Walks forward through location types until one has a photo cell; past the last location
+        /// type in the model it stops, and the tap does nothing.
         /// </summary>
         private void ShowPhotoClickAction(int position)
         {
@@ -164,7 +164,7 @@ namespace ZenveZa.Droid.Views
                     ViewModel.SelectItem.Execute(selectedPhotoModel);
                 }
             }
-            else
+            else if (ViewModel.AllInspectionPhotosModel.Any(i => i.LocationType > position))
             {
                 ShowPhotoClickAction(++position);
             }

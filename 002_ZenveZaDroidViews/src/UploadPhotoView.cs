@@ -190,9 +190,9 @@ namespace ZenveZa.Droid.Views
 
 
         /// <summary>
-        /// A location type with no image or exterior cell moves on to the next type. An existing
-        /// photo gets the popup. An empty cell asks for location and storage permission before
-        /// capturing.
+        /// A location type with no image or exterior cell moves on to the next type, while the model
+        /// holds a later one. An existing photo gets the popup. An empty cell asks for location and
+        /// storage permission before capturing.
         /// </summary>
         async void ShowPhotoClickAction(int position)
         {
@@ -210,7 +210,7 @@ namespace ZenveZa.Droid.Views
                     ViewModel.SelectItem.Execute(existPhotoModel);
                 }
             }
-            else
+            else if (ViewModel.AllInspectionPhotosModel.Any(i => i.LocationType > position))
                 ShowPhotoClickAction(++position);
 
         }

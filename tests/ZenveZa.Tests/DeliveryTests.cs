@@ -101,6 +101,24 @@ namespace ZenveZa.Tests
         }
 
         [Fact]
+        public void Tapping_an_extra_delivery_photo_past_the_last_location_type_leaves_the_screen_as_it_is()
+        {
+            var jpeg = DeliveryOnlyToPhotos("D202");
+            AppOnDevice.TakeAllDeliverySpots(jpeg);
+            void Extra() { Device.Tap("ll_RightBtn"); Device.Answer("Yes"); Device.Back(); }
+            Extra();
+            Extra();
+            Device.Item("grid", 24);
+            Device.Menu("action_remove");
+            Extra();
+            Extra();
+            // The third extra cell maps to a location type that no row of the grid has.
+            Device.Item("grid", 28);
+            Assert.Empty(Device.Errors);
+            Assert.Equal("DeliveryUploadPhotoView", AppOnDevice.Screen);
+        }
+
+        [Fact]
         public void Next_without_a_delivery_date_alerts()
         {
             PendingPickupToDeliveryDate();

@@ -68,6 +68,27 @@ namespace ZenveZa.Tests
         }
 
         [Fact]
+        public void Tapping_an_extra_photo_past_the_last_location_type_leaves_the_screen_as_it_is()
+        {
+            var jpeg = AppOnDevice.Jpeg();
+            AppOnDevice.StartWithProfile();
+            AppOnDevice.Go("P100");
+            AppOnDevice.VehicleDetails("Toyota", "Corolla", 5);
+            AppOnDevice.TakeAllSpots(jpeg);
+            void Extra() { Device.Tap("ll_RightBtn"); Device.Answer("Yes"); Device.Back(); }
+            Extra();
+            Extra();
+            Device.Item("ll_Thumbnails", 12);
+            Device.Menu("clear");
+            Extra();
+            Extra();
+            // The third extra cell maps to a location type that no row of the grid has.
+            Device.Item("ll_Thumbnails", 16);
+            Assert.Empty(Device.Errors);
+            Assert.Equal("UploadPhotoView", AppOnDevice.Screen);
+        }
+
+        [Fact]
         public void Vehicle_details_without_a_make_alert()
         {
             AppOnDevice.StartWithProfile();
