@@ -644,9 +644,9 @@ namespace ZenveZa.Droid.Views
 
                         Image iTextImage; float dateCityRowY;
                         string locationString = "";
-                        // City and state are shown only when both are non-empty. If either is
-                        // null, Length throws.
-                        if (photo.CityName.Length > 0 && photo.State.Length > 0)
+                        // City and state are shown only when both are non-empty; a null counts as
+                        // empty.
+                        if (!string.IsNullOrEmpty(photo.CityName) && !string.IsNullOrEmpty(photo.State))
                         {
                             locationString = string.Format("{0}, {1}", photo.CityName, photo.State);
                         }

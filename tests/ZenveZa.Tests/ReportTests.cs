@@ -34,6 +34,9 @@ namespace ZenveZa.Tests
         public void Send_report_writes_the_pdf_stores_the_order_and_mails_it()
         {
             PickupToReview(5, true);
+            // A photo saved without city or state (the geocoder found none) still goes in.
+            var photo = AppOnDevice.ViewModel<ReviewViewModel>().InspectionModel.VehicleInfo[1].InspectionPhotos[0];
+            (photo.CityName, photo.State) = (null, null);
             Device.Tap("btn_Send");
 
             var pdf = Path.Combine(App.SDCardPath, "P100", "Pickup(P100).pdf");
