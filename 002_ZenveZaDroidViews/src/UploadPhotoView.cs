@@ -126,7 +126,7 @@ namespace ZenveZa.Droid.Views
             else
                 locationMessage = ViewModel.SimpleGeoLocationMessage;
 
-            SACCommonUtility.DisplayAlertWithActionAsync(null, "Alert", "Cancel", "Settings", confimation =>
+            SACCommonUtility.DisplayAlertWithActionAsync(locationMessage, "Alert", "Cancel", "Settings", confimation =>
             {
                 if (confimation)
                 {

@@ -89,6 +89,17 @@ namespace ZenveZa.Tests
         }
 
         [Fact]
+        public void Location_off_at_the_photo_screen_alerts_with_its_message()
+        {
+            AppOnDevice.StartWithProfile();
+            AppOnDevice.Go("P100");
+            Device.GpsEnabled = false;
+            try { AppOnDevice.VehicleDetails("Toyota", "Corolla", 5); }
+            finally { Device.GpsEnabled = true; }
+            Assert.Contains(Device.Dialogs, d => d.Buttons.Contains("Settings") && d.Message == "Do you want to enable geoLocation");
+        }
+
+        [Fact]
         public void Vehicle_details_without_a_make_alert()
         {
             AppOnDevice.StartWithProfile();
