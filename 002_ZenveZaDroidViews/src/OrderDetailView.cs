@@ -137,12 +137,13 @@ namespace ZenveZa.Droid.Views
 
             cell.Border = 0;
             cell.PaddingLeft = 0;
+            cell.HorizontalAlignment = Element.ALIGN_CENTER;
             footerTbl.AddCell(cell);
 
-            // WriteSelectedRows uses x as the table's left edge, so a table as wide as the page
-            // starting at the midpoint extends past the right edge.
-            int middle = (int)doc.PageSize.Width / 2;
-            footerTbl.WriteSelectedRows(0, -1, middle, 30, writer.DirectContent);
+            // WriteSelectedRows uses x as the table's left edge, so the table is centred on the
+            // page by starting it half the spare width in (0 for a table as wide as the page).
+            float left = (doc.PageSize.Width - footerTbl.TotalWidth) / 2;
+            footerTbl.WriteSelectedRows(0, -1, left, 30, writer.DirectContent);
 
         }
     }

@@ -1,7 +1,9 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Android.App;
 using Android.Content;
 using Android.StandIn;
@@ -47,6 +49,9 @@ namespace ZenveZa.Tests
             Assert.All(new[] { "(P100)", "(John Doe)", "(john@example.com)", "(Toyota)" }, t => Assert.Contains(t, Page(1)));
             Assert.Contains("(Honda)", Page(15));
             Assert.Contains("scratch", Page(14));
+            // The footer "Page 1" is centred: its text starts a little left of the page's middle (306).
+            var footerX = Regex.Match(Page(1), @"([\d.]+) [\d.]+ Tm\n.*\n.*\n\(Page 1\)").Groups[1].Value;
+            Assert.InRange(double.Parse(footerX, CultureInfo.InvariantCulture), 250, 300);
             Assert.Equal(26, Enumerable.Range(1, 28).Count(n => reader.GetPageN(n).GetAsDict(PdfName.Resources).GetAsDict(PdfName.Xobject) != null));
 
             var db = SACDBConnection.DbConnection;
