@@ -72,7 +72,7 @@ namespace ZenveZa.Droid.Views
                 else if (statusLocation != PermissionStatus.Unknown || statusCamera != PermissionStatus.Unknown)
                 {
                     Boolean allPermissionDenied = false;
-                    var results = await requestPermission();
+                    var results = new Dictionary<Permission, PermissionStatus> { { Permission.Location, statusLocation }, { Permission.Camera, statusCamera } };
                     foreach (var permission in results)
                     {
                         if (permission.Value == PermissionStatus.Denied)
