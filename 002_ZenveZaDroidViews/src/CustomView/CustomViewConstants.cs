@@ -34,7 +34,9 @@ namespace ZenveZa.Droid.Views.CustomView
 
             // Index 1 of the CustomText styleable holds the font name. It is null when the layout
             // sets none.
-            var customFont = context.ObtainStyledAttributes(attrs, Resource.Styleable.CustomText).GetString(1);
+            var typedArray = context.ObtainStyledAttributes(attrs, Resource.Styleable.CustomText);
+            var customFont = typedArray.GetString(1);
+            typedArray.Recycle();
 
             if (fontMedium == null)
 				loadFonts(context);
