@@ -412,7 +412,7 @@ namespace ZenveZa.Droid.Views
         {
             SetVehicleTable(table, id);
             pdfdocument.Add(table);
-            writer.PageEvent = new Footer();
+            writer.PageEvent ??= new Footer();
         }
         public void SetUserTable(PdfPTable table)
         {
@@ -737,9 +737,9 @@ namespace ZenveZa.Droid.Views
                     }
                 }
                 pdfdocument.Add(photoTable);
-                // The footer handler is reassigned after every table, so every page written from
-                // here on has a Footer page event.
-                writer.PageEvent = new Footer();
+                // The footer handler is set once per PDF; assigning another would add a second
+                // Footer beside it, and each page would get its number drawn again.
+                writer.PageEvent ??= new Footer();
             }
             // After each vehicle other than the first one, a new page is requested.
             // Document.NewPage has no effect on a page that is still empty.
