@@ -170,7 +170,7 @@ namespace ZenveZa.Droid.Views
             {
                 Toast.MakeText(this, "There are no email clients installed.", ToastLength.Short).Show();
             }
-            messenger.Unsubscribe<SACReloadScreen>(_messengerTokenMail);
+            messenger.Unsubscribe<SACParameterMessage>(_messengerTokenMail);
         }
 
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
@@ -187,8 +187,8 @@ namespace ZenveZa.Droid.Views
         protected override void OnDestroy()
         {
             base.OnDestroy();
-            messenger.Unsubscribe<SACParameterMessage>(_messengerTokenMail);
-            messenger.Unsubscribe<SACReloadScreen>(_messengerTokenNotif);
+            messenger?.Unsubscribe<SACParameterMessage>(_messengerTokenMail);
+            messenger?.Unsubscribe<SACReloadScreen>(_messengerTokenNotif);
         }
 
         public new ReviewViewModel ViewModel
