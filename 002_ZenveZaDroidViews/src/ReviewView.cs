@@ -380,8 +380,8 @@ namespace ZenveZa.Droid.Views
             pdfdocument = new Document(pageSize);
             pdfdocument.SetMargins(LEFT_MARGIN, RIGHT_MARGIN, TOP_MARGIN, BOTTOM_MARGIN);
             // FileMode.Create overwrites an earlier report for the same order and state. The
-            // stream is closed through the writer.
-            var fs = new FileStream(path, FileMode.Create);
+            // stream is closed through the writer, or by the using when building the PDF fails.
+            using var fs = new FileStream(path, FileMode.Create);
             writer = PdfWriter.GetInstance(pdfdocument, fs);
             pdfdocument.Open();
             for (int i = 0; i < ViewModel.InspectionModel.VehicleInfo.Count; i++)
