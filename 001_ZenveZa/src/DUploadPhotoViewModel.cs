@@ -1029,9 +1029,9 @@ namespace ZenveZa
 		/// </summary>
 		protected override void DoRightButtonCommand()
 		{
-            // The new extra location takes the next number after all distinct locations in use.
-            // For example, with 10 locations in use, the new one is 11.
-            var maxCountOfLocations = AllInspectionPhotosModel.Select(i => i.LocationType).Distinct().ToList().Count + 1;
+            // The new extra location takes the next number after the highest location in use, so
+            // it never matches one still in the list. For example, with 13 the highest, it is 14.
+            var maxCountOfLocations = AllInspectionPhotosModel.Max(i => i.LocationType) + 1;
             var model = CreateInitialPhotoModel((EnumLocationTypes)maxCountOfLocations, CellType.AdditionalPhoto);
             AllInspectionPhotosModel.Add(model);
             var model2 = CreateInitialPhotoModel((EnumLocationTypes)maxCountOfLocations, CellType.Note);

@@ -891,11 +891,10 @@ namespace ZenveZa
 
         protected override void DoRightButtonCommand()
         {
-            // The new extra type is the count of distinct types plus one. With 8 fixed spots and
-            // two extras already added, that gives 8 + 2 + 1 = 11. This works only while the types
-            // in use stay contiguous from 1.
+            // The new extra type is the highest type in use plus one, so it never matches a type
+            // still in the list, even after an earlier extra was removed.
             int locationType =
-                _allInspectionPhotosModel.Select(i => i.LocationType).Distinct().ToList().Count +
+                _allInspectionPhotosModel.Max(i => i.LocationType) +
                 1;
             var additionalInspectionPhotosViewModel = CreateInitialPhotoModel((EnumLocationTypes)locationType, CellType.AdditionalPhoto);
             AllInspectionPhotosModel.Add(additionalInspectionPhotosViewModel);

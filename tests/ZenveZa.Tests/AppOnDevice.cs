@@ -84,12 +84,18 @@ namespace ZenveZa.Tests
         {
             VehicleDetails(make, model, deliveryInDays);
             TakeAllSpots(jpeg);
+            ExtraPhoto(note);
+            Device.Tap("btn_Next");
+            if (Dialog != null) Device.Answer("Ok");
+        }
+
+        /// <summary>On a photo screen: an extra photo through the right button, with a note.</summary>
+        public static void ExtraPhoto(string note)
+        {
             Device.Tap("ll_RightBtn");
             Device.Answer("Yes");
             Device.Type("edt_Note", note);
             Device.Tap("btn_right");
-            Device.Tap("btn_Next");
-            if (Dialog != null) Device.Answer("Ok");
         }
 
         /// <summary>A small JPEG for the camera to point at.</summary>

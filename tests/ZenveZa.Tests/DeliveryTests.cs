@@ -119,6 +119,20 @@ namespace ZenveZa.Tests
         }
 
         [Fact]
+        public void An_extra_delivery_photo_added_after_removing_an_earlier_one_keeps_the_others()
+        {
+            var jpeg = DeliveryOnlyToPhotos("D202");
+            AppOnDevice.TakeAllDeliverySpots(jpeg);
+            AppOnDevice.ExtraPhoto("first");
+            AppOnDevice.ExtraPhoto("second");
+            Device.Item("grid", 24);
+            Device.Menu("action_remove");
+            AppOnDevice.ExtraPhoto("third");
+            var extras = AppOnDevice.ViewModel<DUploadPhotoViewModel>().AllInspectionPhotosModel.Skip(24);
+            Assert.Equal(new[] { "second", "second", "third", "third" }, extras.Select(p => p.Note));
+        }
+
+        [Fact]
         public void Next_without_a_delivery_date_alerts()
         {
             PendingPickupToDeliveryDate();

@@ -100,6 +100,23 @@ namespace ZenveZa.Tests
         }
 
         [Fact]
+        public void An_extra_photo_added_after_removing_an_earlier_one_keeps_the_others()
+        {
+            var jpeg = AppOnDevice.Jpeg();
+            AppOnDevice.StartWithProfile();
+            AppOnDevice.Go("P100");
+            AppOnDevice.VehicleDetails("Toyota", "Corolla", 5);
+            AppOnDevice.TakeAllSpots(jpeg);
+            AppOnDevice.ExtraPhoto("first");
+            AppOnDevice.ExtraPhoto("second");
+            Device.Item("ll_Thumbnails", 12);
+            Device.Menu("clear");
+            AppOnDevice.ExtraPhoto("third");
+            var extras = AppOnDevice.ViewModel<UploadPhotoViewModel>().AllInspectionPhotosModel.Skip(12);
+            Assert.Equal(new[] { "second", "second", "third", "third" }, extras.Select(p => p.Note));
+        }
+
+        [Fact]
         public void Vehicle_details_without_a_make_alert()
         {
             AppOnDevice.StartWithProfile();
