@@ -902,17 +902,17 @@ namespace ZenveZa
 					_inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos = new List<InspectionPhotosTable>();
 				}
                
-	            // Pickup photos are put back first, so delivery rows are appended after them and
-	            // not lost.
+	            // A copy of the pickup photos is put back first, so delivery rows are appended after
+	            // them and not lost, and never into PikcupVehiclePhoto itself.
 	            if(PikcupVehiclePhoto != null && PikcupVehiclePhoto.Count > 0)
 	            {
 					if (_inspectionModel.IsEditMode == "true")
                     {
-                        _inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos = PikcupVehiclePhoto;
+                        _inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos = PikcupVehiclePhoto.ToList();
                     }
                     else
                     {
-                    	_inspectionModel.VehicleInfo.Last().InspectionPhotos = PikcupVehiclePhoto;
+                    	_inspectionModel.VehicleInfo.Last().InspectionPhotos = PikcupVehiclePhoto.ToList();
                 	}
                	}
 				AppendAllDeliveryInspectionPhotos(_allInspectionPhotosModel);
@@ -981,11 +981,11 @@ namespace ZenveZa
 	            {
 					if (_inspectionModel.IsEditMode == "true")
                     {
-                        _inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos = PikcupVehiclePhoto;
+                        _inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos = PikcupVehiclePhoto.ToList();
                     }
                     else
                     {
-                    	_inspectionModel.VehicleInfo.Last().InspectionPhotos = PikcupVehiclePhoto;
+                    	_inspectionModel.VehicleInfo.Last().InspectionPhotos = PikcupVehiclePhoto.ToList();
                 	}
                	}
 			AppendAllDeliveryInspectionPhotos(_allInspectionPhotosModel);

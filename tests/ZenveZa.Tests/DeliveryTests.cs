@@ -88,6 +88,20 @@ namespace ZenveZa.Tests
         }
 
         [Fact]
+        public void Next_again_after_going_back_from_the_delivery_date_keeps_each_photo_once()
+        {
+            PendingPickupToDeliveryDate();
+            Device.Back();
+            Device.Tap("btn_Next");
+            Device.Tap("datePickUpDelivery");
+            Device.Date(DateTime.Today);
+            Device.Tap("btn_Next");
+            AppOnDevice.SendReport();
+            var rows = SACDBConnection.DbConnection.Table<InspectionPhotosTable>().ToListAsync().Result;
+            Assert.Equal(24, rows.Count(p => p.InspectionType == 1));
+        }
+
+        [Fact]
         public void No_to_a_note_after_a_delivery_photo_opens_the_next_spot()
         {
             var jpeg = DeliveryOnlyToPhotos("D201");
