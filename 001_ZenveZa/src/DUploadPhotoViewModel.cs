@@ -32,9 +32,9 @@ namespace ZenveZa
 	            this._inspectionModel = navigation.Parameter as InspectionsTable;
 	            _inspectionModel.InspectionState = 1;
 	            this.OrderStatus = _inspectionModel.OrderStatus;
-	            // For order status 1, the pickup photos (InspectionType 0) of the target vehicle
-	            // are kept so that saving can restore them ahead of the delivery rows.
-	            if (_inspectionModel.OrderStatus == 1)
+	            // For order status 1 with a vehicle list, the pickup photos (InspectionType 0) of the
+	            // target vehicle are kept so that saving can restore them ahead of the delivery rows.
+	            if (_inspectionModel.OrderStatus == 1 && _inspectionModel.VehicleInfo != null)
 	            {
 	                if (_inspectionModel.IsEditMode == "true")
 	                    PikcupVehiclePhoto = _inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos.Where(i => i.InspectionType == 0).ToList();
