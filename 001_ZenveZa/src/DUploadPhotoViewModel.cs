@@ -555,7 +555,10 @@ namespace ZenveZa
                     ShowMediaExceptionAlert(ex);
 				}
 				catch (Exception ex)
-				{ }
+				{
+					SACCommonUtility.Instance.DismisProgressBar();
+					ShowAlert(this["Common_Error_Title"], ex.Message);
+				}
 			}
 			else
 			{

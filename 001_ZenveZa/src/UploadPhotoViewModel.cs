@@ -442,7 +442,8 @@ namespace ZenveZa
                 }
                 catch (Exception ex)
                 {
-                    
+                    SACCommonUtility.Instance.DismisProgressBar();
+                    ShowAlert(this["Common_Error_Title"], ex.Message);
                 }
             }
             else

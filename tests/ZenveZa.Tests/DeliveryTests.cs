@@ -147,6 +147,19 @@ namespace ZenveZa.Tests
         }
 
         [Fact]
+        public void A_delivery_photo_that_cannot_be_saved_alerts_and_the_progress_goes()
+        {
+            DeliveryOnlyToPhotos("D203");
+            var broken = Path.Combine(AppOnDevice.NewFolder(), "car.jpg");
+            File.WriteAllText(broken, "not a picture");
+            Device.Camera(broken);
+            if (AppOnDevice.Dialog != null) Device.Answer("Ok");
+            Device.Item("grid", 0);
+            Device.Tap("btn_Capture");
+            Assert.Equal("Error", Assert.Single(Device.Dialogs).Title);
+        }
+
+        [Fact]
         public void Next_without_a_delivery_date_alerts()
         {
             PendingPickupToDeliveryDate();

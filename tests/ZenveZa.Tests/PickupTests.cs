@@ -117,6 +117,21 @@ namespace ZenveZa.Tests
         }
 
         [Fact]
+        public void A_photo_that_cannot_be_saved_alerts_and_the_progress_goes()
+        {
+            AppOnDevice.StartWithProfile();
+            AppOnDevice.Go("P100");
+            AppOnDevice.VehicleDetails("Toyota", "Corolla", 5);
+            var broken = Path.Combine(AppOnDevice.NewFolder(), "car.jpg");
+            File.WriteAllText(broken, "not a picture");
+            Device.Camera(broken);
+            Device.Answer("Ok");
+            Device.Item("ll_Thumbnails", 0);
+            Device.Tap("btn_Capture");
+            Assert.Equal("Error", Assert.Single(Device.Dialogs).Title);
+        }
+
+        [Fact]
         public void Vehicle_details_without_a_make_alert()
         {
             AppOnDevice.StartWithProfile();
