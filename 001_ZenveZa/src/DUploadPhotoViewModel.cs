@@ -484,7 +484,11 @@ namespace ZenveZa
 				await TakeAndSavePicture(locationType);
 			}
 			catch (Exception ex)
-			{ }
+			{
+				if (!IsRecapture)
+					RemoveViewModelForNotes(locationType);
+				ShowAlert(this["Common_Error_Title"], ex.Message);
+			}
 		}
 
 		public async Task TakeAndSavePicture(int locationType)

@@ -350,6 +350,9 @@ namespace ZenveZa
             }
             catch (Exception ex)
             {
+                if (!IsRecapture)
+                    RemoveViewModelForNotes(locationType);
+                ShowAlert(this["Common_Error_Title"], ex.Message);
             }
         }
 
