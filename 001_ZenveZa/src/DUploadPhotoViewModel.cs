@@ -573,7 +573,7 @@ namespace ZenveZa
 		public void CompressImageForMediaFile(MediaFile file, int locationType)
 		{
 			//Compress the taken image file
-			Stream str = file.GetStream();
+			using Stream str = file.GetStream();
             MemoryStream data = new MemoryStream();
             MemoryStream dataThumb = new MemoryStream();
 			IRSCompress imageCompress;

@@ -465,7 +465,7 @@ namespace ZenveZa
         /// </summary>
         public string CompressImageForMediaFile(MediaFile file, int locationType)
         {
-            Stream stream = file.GetStream();
+            using Stream stream = file.GetStream();
             MemoryStream thumbnailStream = new MemoryStream();
             var compressStream = new MemoryStream();
             IRSCompress platformSpecific;
