@@ -176,22 +176,20 @@ namespace ZenveZa.Droid.Views
         /// </summary>
         public void OnItemClick(AdapterView parent, View view, int position, long id)
         {
-            // Positions past two cells per location type are shifted by one more location type in
-            // the mapping below.
+            // Each cell's location type is read from its row, as removed extras leave gaps in the
+            // numbering.
             if (position < 2 * Enum.GetValues(typeof(EnumLocationTypes)).Length)
             {
                 if (position % 2 == 0)
                 {
 
-                    // Example with 20 location types: position 24 gives (24 - 23) / 2 + 20 = 20.
-                    int nPosition = ((position - 23) / 2) + Enum.GetValues(typeof(EnumLocationTypes)).Length;
+                    int nPosition = ViewModel.AllInspectionPhotosModel[position].LocationType;
                     ShowPhotoClickAction(nPosition);
                 }
                 else
                 {
-                    // Subtracting 1 maps a note cell onto the same location type as the photo
-                    // before it.
-                    int currNotePosition = ((position - 1 - 23) / 2) + Enum.GetValues(typeof(EnumLocationTypes)).Length;
+                    // A note cell has the same location type as the photo before it.
+                    int currNotePosition = ViewModel.AllInspectionPhotosModel[position].LocationType;
                     var selectedPhotoModel = ViewModel.AllInspectionPhotosModel.Where(i => i.LocationType == currNotePosition && i.CellType == (int)CellType.Note).FirstOrDefault();
                     if (selectedPhotoModel != null)
                     {
@@ -204,12 +202,12 @@ namespace ZenveZa.Droid.Views
                 if (position % 2 == 0)
                 {
 
-                    int nPosition = ((position - 23) / 2) + Enum.GetValues(typeof(EnumLocationTypes)).Length + 1;
+                    int nPosition = ViewModel.AllInspectionPhotosModel[position].LocationType;
                     ShowPhotoClickAction(nPosition);
                 }
                 else
                 {
-                    int currNotePosition = ((position - 1 - 23) / 2) + Enum.GetValues(typeof(EnumLocationTypes)).Length + 1;
+                    int currNotePosition = ViewModel.AllInspectionPhotosModel[position].LocationType;
                     var selectedPhotoModel = ViewModel.AllInspectionPhotosModel.Where(i => i.LocationType == currNotePosition && i.CellType == (int)CellType.Note).FirstOrDefault();
                     if (selectedPhotoModel != null)
                     {

@@ -163,24 +163,22 @@ namespace ZenveZa.Droid.Views
         public void OnItemClick(AdapterView parent, View view, int position, long id)
         {
             // The first totalPositions cells hold one location type each, numbered from 1. Later
-            // cells come in pairs, with photos at even positions and notes at odd ones.
+            // cells come in pairs, with photos at even positions and notes at odd ones; an extra
+            // cell's type is read from its row, as removed extras leave gaps in the numbering.
             int totalPositions = Enum.GetValues(typeof(EnumLocationTypes)).Length;
 
             if (position < totalPositions)
                 ShowPhotoClickAction(position + 1);
             else if (position % 2 == 0)
             {
-                // For example, position 12 gives totalPositions + 1 and position 14 gives
-                // totalPositions + 2.
-                int locationType = ((position - 11) / 2) + totalPositions + 1;
+                int locationType = ViewModel.AllInspectionPhotosModel[position].LocationType;
                 ShowPhotoClickAction(locationType);
             }
             else
             {
-                // Position 13 pairs with 12 and 15 pairs with 14, so a note resolves to the same
-                // location type as the photo beside it. Only a text cell of that type opens the
-                // note.
-                int currNotePosition = ((position - 1 - 11) / 2) + totalPositions + 1;
+                // A note has the same location type as the photo beside it. Only a text cell of
+                // that type opens the note.
+                int currNotePosition = ViewModel.AllInspectionPhotosModel[position].LocationType;
 
                 var noteModel = ViewModel.AllInspectionPhotosModel.Where(i => i.LocationType == currNotePosition && i.CellType == (int)CellType.Note).FirstOrDefault();
                 if (noteModel != null)

@@ -115,24 +115,6 @@ namespace ZenveZa.Tests
         }
 
         [Fact]
-        public void Tapping_an_extra_delivery_photo_past_the_last_location_type_leaves_the_screen_as_it_is()
-        {
-            var jpeg = DeliveryOnlyToPhotos("D202");
-            AppOnDevice.TakeAllDeliverySpots(jpeg);
-            void Extra() { Device.Tap("ll_RightBtn"); Device.Answer("Yes"); Device.Back(); }
-            Extra();
-            Extra();
-            Device.Item("grid", 24);
-            Device.Menu("action_remove");
-            Extra();
-            Extra();
-            // The third extra cell maps to a location type that no row of the grid has.
-            Device.Item("grid", 28);
-            Assert.Empty(Device.Errors);
-            Assert.Equal("DeliveryUploadPhotoView", AppOnDevice.Screen);
-        }
-
-        [Fact]
         public void An_extra_delivery_photo_added_after_removing_an_earlier_one_keeps_the_others()
         {
             var jpeg = DeliveryOnlyToPhotos("D202");
@@ -144,6 +126,10 @@ namespace ZenveZa.Tests
             AppOnDevice.ExtraPhoto("third");
             var extras = AppOnDevice.ViewModel<DUploadPhotoViewModel>().AllInspectionPhotosModel.Skip(24);
             Assert.Equal(new[] { "second", "second", "third", "third" }, extras.Select(p => p.Note));
+            // The third extra's cell, past the gap the removed one left, opens that extra.
+            Device.Item("grid", 26);
+            Device.Menu("action_remove");
+            Assert.Equal(new[] { "second", "second" }, extras.Select(p => p.Note));
         }
 
         [Fact]

@@ -68,27 +68,6 @@ namespace ZenveZa.Tests
         }
 
         [Fact]
-        public void Tapping_an_extra_photo_past_the_last_location_type_leaves_the_screen_as_it_is()
-        {
-            var jpeg = AppOnDevice.Jpeg();
-            AppOnDevice.StartWithProfile();
-            AppOnDevice.Go("P100");
-            AppOnDevice.VehicleDetails("Toyota", "Corolla", 5);
-            AppOnDevice.TakeAllSpots(jpeg);
-            void Extra() { Device.Tap("ll_RightBtn"); Device.Answer("Yes"); Device.Back(); }
-            Extra();
-            Extra();
-            Device.Item("ll_Thumbnails", 12);
-            Device.Menu("clear");
-            Extra();
-            Extra();
-            // The third extra cell maps to a location type that no row of the grid has.
-            Device.Item("ll_Thumbnails", 16);
-            Assert.Empty(Device.Errors);
-            Assert.Equal("UploadPhotoView", AppOnDevice.Screen);
-        }
-
-        [Fact]
         public void Location_off_at_the_photo_screen_alerts_with_its_message()
         {
             AppOnDevice.StartWithProfile();
@@ -114,6 +93,10 @@ namespace ZenveZa.Tests
             AppOnDevice.ExtraPhoto("third");
             var extras = AppOnDevice.ViewModel<UploadPhotoViewModel>().AllInspectionPhotosModel.Skip(12);
             Assert.Equal(new[] { "second", "second", "third", "third" }, extras.Select(p => p.Note));
+            // The third extra's cell, past the gap the removed one left, opens that extra.
+            Device.Item("ll_Thumbnails", 14);
+            Device.Menu("clear");
+            Assert.Equal(new[] { "second", "second" }, extras.Select(p => p.Note));
         }
 
         [Fact]
