@@ -80,8 +80,9 @@ namespace Android.StandIn
         /// <summary>Waits until the UI queue is empty, no async-void operation of the UI context is running
         /// (beyond one for each open dialog with buttons, which may await the user's answer), no thread-pool
         /// work is queued or finishing and no timer (Task.Delay) is pending beyond the baseline, all for a
-        /// short while; at most timeoutMs. A timer left pending for 5 s with nothing else going on
-        /// counts as part of the baseline from then on.</summary>
+        /// short while; at most timeoutMs. A timer left pending for 5 s, with nothing else going on at
+        /// their end, counts as part of the baseline from then on (thread-pool work outside the app, such
+        /// as the test host's polling, may run during them).</summary>
         public static bool WaitIdle(int timeoutMs = 15000)
         {
             if (IsOnUiThread) throw new InvalidOperationException("WaitIdle on the UI thread would never end");
@@ -94,7 +95,7 @@ namespace Android.StandIn
                 long exec = Interlocked.Read(ref executed), completed = ThreadPool.CompletedWorkItemCount, timers = Timer.ActiveCount;
                 bool calm = queue.Count == 0 && Volatile.Read(ref busy) == 0 && Volatile.Read(ref operations) <= AnswerableDialogs
                     && ThreadPool.PendingWorkItemCount == 0 && exec == lastExecuted && completed == lastCompleted;
-                if (timers != lastTimers || !calm) timersSteady.Restart();
+                if (timers != lastTimers) timersSteady.Restart();
                 if (!calm) quietFor.Restart();
                 lastExecuted = exec; lastCompleted = completed; lastTimers = timers;
                 if (calm && timers > timerBaseline && timersSteady.ElapsedMilliseconds >= 5000) timerBaseline = (int)timers;
