@@ -178,41 +178,20 @@ namespace ZenveZa.Droid.Views
         {
             // Each cell's location type is read from its row, as removed extras leave gaps in the
             // numbering.
-            if (position < 2 * Enum.GetValues(typeof(EnumLocationTypes)).Length)
+            if (position % 2 == 0)
             {
-                if (position % 2 == 0)
-                {
 
-                    int nPosition = ViewModel.AllInspectionPhotosModel[position].LocationType;
-                    ShowPhotoClickAction(nPosition);
-                }
-                else
-                {
-                    // A note cell has the same location type as the photo before it.
-                    int currNotePosition = ViewModel.AllInspectionPhotosModel[position].LocationType;
-                    var selectedPhotoModel = ViewModel.AllInspectionPhotosModel.Where(i => i.LocationType == currNotePosition && i.CellType == (int)CellType.Note).FirstOrDefault();
-                    if (selectedPhotoModel != null)
-                    {
-                        ViewModel.ShowNoteCommand.Execute(selectedPhotoModel.LocationType);
-                    }
-                }
+                int nPosition = ViewModel.AllInspectionPhotosModel[position].LocationType;
+                ShowPhotoClickAction(nPosition);
             }
             else
             {
-                if (position % 2 == 0)
+                // A note cell has the same location type as the photo before it.
+                int currNotePosition = ViewModel.AllInspectionPhotosModel[position].LocationType;
+                var selectedPhotoModel = ViewModel.AllInspectionPhotosModel.Where(i => i.LocationType == currNotePosition && i.CellType == (int)CellType.Note).FirstOrDefault();
+                if (selectedPhotoModel != null)
                 {
-
-                    int nPosition = ViewModel.AllInspectionPhotosModel[position].LocationType;
-                    ShowPhotoClickAction(nPosition);
-                }
-                else
-                {
-                    int currNotePosition = ViewModel.AllInspectionPhotosModel[position].LocationType;
-                    var selectedPhotoModel = ViewModel.AllInspectionPhotosModel.Where(i => i.LocationType == currNotePosition && i.CellType == (int)CellType.Note).FirstOrDefault();
-                    if (selectedPhotoModel != null)
-                    {
-                        ViewModel.ShowNoteCommand.Execute(selectedPhotoModel.LocationType);
-                    }
+                    ViewModel.ShowNoteCommand.Execute(selectedPhotoModel.LocationType);
                 }
             }
         }
