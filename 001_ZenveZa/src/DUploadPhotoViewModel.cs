@@ -30,16 +30,16 @@ namespace ZenveZa
 	        if (navigation.Parameter != null && navigation.Parameter is InspectionsTable)
 	        {
 	            this._inspectionModel = navigation.Parameter as InspectionsTable;
-	            _inspectionModel.InspectionState = 1;
+	            _inspectionModel.InspectionState = (int)InspectionTypes.Delivery;
 	            this.OrderStatus = _inspectionModel.OrderStatus;
 	            // For order status 1 with a vehicle list, the pickup photos (InspectionType 0) of the
 	            // target vehicle are kept so that saving can restore them ahead of the delivery rows.
-	            if (_inspectionModel.OrderStatus == 1 && _inspectionModel.VehicleInfo != null)
+	            if (_inspectionModel.OrderStatus == (int)InspectionStatus.PendingDelivery && _inspectionModel.VehicleInfo != null)
 	            {
 	                if (_inspectionModel.IsEditMode == "true")
-	                    PikcupVehiclePhoto = _inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos.Where(i => i.InspectionType == 0).ToList();
+	                    PickupVehiclePhoto = _inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos.Where(i => i.InspectionType == (int)InspectionTypes.Pickup).ToList();
 	                else
-	                    PikcupVehiclePhoto = _inspectionModel.VehicleInfo.Last().InspectionPhotos.Where(i => i.InspectionType == 0).ToList();
+	                    PickupVehiclePhoto = _inspectionModel.VehicleInfo.Last().InspectionPhotos.Where(i => i.InspectionType == (int)InspectionTypes.Pickup).ToList();
 	            }
 
 	            // When there is no vehicle list, this is a delivery-only flow, so one empty
@@ -64,7 +64,7 @@ namespace ZenveZa
 	        locationModel = new SACLocationUtility(watcher);
 	        // The subscription stays until the first location message arrives. GetLocationDetails
 	        // then unsubscribes, so location and city are resolved only once per screen.
-	        _currentCountryMessage = _messenger.SubscribeOnMainThread<SACLocationMessage>(GetLocationDetails);
+	        _locationMessageToken = _messenger.SubscribeOnMainThread<SACLocationMessage>(GetLocationDetails);
 	        // The photo-needed notice is shown only once per app session.
 	        if (App.IsFirstAccess)
 	        {
@@ -150,9 +150,9 @@ namespace ZenveZa
 			// instead of building empty rows, and the screen is marked for refresh.
 			if (_inspectionModel.IsEditMode == "true" && _inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos != null)
 			{
-				if (_inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos.Where(i => i.InspectionType == 1).ToList().Count > 0)
+				if (_inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos.Where(i => i.InspectionType == (int)InspectionTypes.Delivery).ToList().Count > 0)
 				{
-					_allInspectionPhotosModel = ConvertInpectionTableToInseptionPhotosViewModel(_inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos.Where(i => i.InspectionType == 1).ToList());
+					_allInspectionPhotosModel = ConvertInspectionTableToInspectionPhotosViewModel(_inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos.Where(i => i.InspectionType == (int)InspectionTypes.Delivery).ToList());
 					_isNeedToRefreshScreen = true;
 					return;
 				}
@@ -205,14 +205,14 @@ namespace ZenveZa
 			}
 		}
 
-		readonly MvxSubscriptionToken _currentCountryMessage;
+		readonly MvxSubscriptionToken _locationMessageToken;
 		InspectionsTable _inspectionModel;
 		VehicleInfoTable _vehicleInfoTable;
 		private bool IsNotePressed = false;
 		private bool IsOnlyDelivery = false;
 		TrulyObservableCollection<InspectionPhotosViewModel> _allInspectionPhotosModel;
 		public InspectionPhotosViewModel _inspectionPhotoModel;
-		List<InspectionPhotosTable> PikcupVehiclePhoto;
+		List<InspectionPhotosTable> PickupVehiclePhoto;
 		public bool IsRecapture = false;
         public bool IsAlertShown = false;
         public int MaxLengthLocations = 0;
@@ -443,11 +443,11 @@ namespace ZenveZa
 			}
 			else
             {
-                var model2 = AllInspectionPhotosModel.Where(i => i.LocationType > 0 
+                var moreModel = AllInspectionPhotosModel.Where(i => i.LocationType > 0 
                                                   && i.LocationType <= MaxLengthLocations
                                                   && string.IsNullOrEmpty(i.FilePath) 
                                                   && i.CellType != (int)CellType.Note).FirstOrDefault();
-                if (model2 == null)
+                if (moreModel == null)
                 {
                     //all location views are loaded.
                     if (AllInspectionPhotosModel.Count > MaxLengthLocations * 2)
@@ -460,7 +460,7 @@ namespace ZenveZa
                     }
                     return;
                 }
-				DoShowHintScreenCommand(model2.LocationType);
+				DoShowHintScreenCommand(moreModel.LocationType);
 			}
 		}
 
@@ -533,7 +533,7 @@ namespace ZenveZa
 					// Operation 2 clears the paths but keeps the rows.
 					if (IsRecapture)
 					{
-                        RemoveFolderAndFilePath(locationType, 2);
+                        RemoveFolderAndFilePath(locationType, (int)PhotoOperation.ReCapture);
 						IsRecapture = false;
 					}
 
@@ -740,7 +740,7 @@ namespace ZenveZa
                 elementModel.FilePath = "";
                 if (elementModel.CellType == (int)CellType.AdditionalPhoto)
                 {
-                    if (operation == 1)
+                    if (operation == (int)PhotoOperation.Remove)
                     {
                         foreach (var rModel in model)
                         {
@@ -771,7 +771,7 @@ namespace ZenveZa
 		/// </summary>
 		public void DoRemovePictureCommand(int locationType)
 		{
-            RemoveFolderAndFilePath(locationType, 1);
+            RemoveFolderAndFilePath(locationType, (int)PhotoOperation.Remove);
 		}
 
 		MvxAsyncCommand<int> _reTakePictureCommand;
@@ -783,7 +783,7 @@ namespace ZenveZa
 		{
 			get
 			{
-				_reTakePictureCommand = _reTakePictureCommand ?? new MvxAsyncCommand<int>(DoReTakePictureCommand); ;
+				_reTakePictureCommand = _reTakePictureCommand ?? new MvxAsyncCommand<int>(DoReTakePictureCommand);
 				return _reTakePictureCommand;
 			}
 		}
@@ -802,7 +802,7 @@ namespace ZenveZa
             // Order status 2 deletes the whole order folder while no vehicle holds stored photo
             // rows yet, and keeps it otherwise. Other statuses delete only this screen's delivery
             // files (InspectionType 1), and pickup photos are left.
-            if(_inspectionModel.OrderStatus == 2)
+            if(_inspectionModel.OrderStatus == (int)InspectionStatus.Delivery)
             {
             	var fileDirPath = Path.Combine(App.SDCardPath, _inspectionModel.OrderId);
 			    if (filestore.FolderExists(fileDirPath) && !_inspectionModel.VehicleInfo.Any(v => v.InspectionPhotos?.Count > 0))
@@ -814,11 +814,11 @@ namespace ZenveZa
             {
                 if(_allInspectionPhotosModel != null)
                 {
-			        foreach (var _codeInfoViewModelItem in _allInspectionPhotosModel)
+			        foreach (var photoViewModel in _allInspectionPhotosModel)
 			        {
-                        if (!string.IsNullOrEmpty(_codeInfoViewModelItem.FilePath) && _codeInfoViewModelItem.InspectionType == 1)//for upload screen
+                        if (!string.IsNullOrEmpty(photoViewModel.FilePath) && photoViewModel.InspectionType == (int)InspectionTypes.Delivery)//for upload screen
 				        {
-					        filestore.DeleteFile(_codeInfoViewModelItem.FilePath);
+					        filestore.DeleteFile(photoViewModel.FilePath);
 				        }
 			        }
                 }
@@ -866,7 +866,7 @@ namespace ZenveZa
                 DissmissProgressBar();
                 locationModel.ShowError(locationMessage.ErrorString);
 			}
-            _messenger.Unsubscribe<SACLocationMessage>(_currentCountryMessage);
+            _messenger.Unsubscribe<SACLocationMessage>(_locationMessageToken);
         }
 
         public SACLocationUtility locationModel;
@@ -910,23 +910,23 @@ namespace ZenveZa
 				}
                
 	            // A copy of the pickup photos is put back first, so delivery rows are appended after
-	            // them and not lost, and never into PikcupVehiclePhoto itself.
-	            if(PikcupVehiclePhoto != null && PikcupVehiclePhoto.Count > 0)
+	            // them and not lost, and never into PickupVehiclePhoto itself.
+	            if(PickupVehiclePhoto != null && PickupVehiclePhoto.Count > 0)
 	            {
 					if (_inspectionModel.IsEditMode == "true")
                     {
-                        _inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos = PikcupVehiclePhoto.ToList();
+                        _inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos = PickupVehiclePhoto.ToList();
                     }
                     else
                     {
-                    	_inspectionModel.VehicleInfo.Last().InspectionPhotos = PikcupVehiclePhoto.ToList();
+                    	_inspectionModel.VehicleInfo.Last().InspectionPhotos = PickupVehiclePhoto.ToList();
                 	}
                	}
 				AppendAllDeliveryInspectionPhotos(_allInspectionPhotosModel);
                 Mvx.IoCProvider.Resolve<INavigationParameter>().Parameter = _inspectionModel;
                 // For order status 1 with exactly one vehicle, the flow goes to the carrier step;
                 // in all other cases it goes to the vehicle list.
-                if (_inspectionModel.OrderStatus == 1)
+                if (_inspectionModel.OrderStatus == (int)InspectionStatus.PendingDelivery)
                 {
                     if (_inspectionModel.VehicleInfo != null && _inspectionModel.VehicleInfo.Count == 1)
                     {
@@ -958,18 +958,18 @@ namespace ZenveZa
 		{
 			get
 			{
-				_saveAsDraftCommand = _saveAsDraftCommand ?? new MvxCommand(DoSaveAsDriftCommand);
+				_saveAsDraftCommand = _saveAsDraftCommand ?? new MvxCommand(DoSaveAsDraftCommand);
 				return _saveAsDraftCommand;
 			}
 		}
 
 		/// <summary>
-		/// Dos the save as drift command.
+		/// Dos the save as draft command.
 		/// </summary>
-		public void DoSaveAsDriftCommand()
+		public void DoSaveAsDraftCommand()
 		{
 			// The draft flag also makes GoBack close without the discard prompt.
-			_inspectionModel.SaveAsDraftStatus = 1;
+			_inspectionModel.SaveAsDraftStatus = (int)DraftStatus.SaveAsDraft;
 
 			if (_inspectionModel.IsEditMode == "true" && _inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos != null)
 			{
@@ -984,15 +984,15 @@ namespace ZenveZa
 				_inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos = new List<InspectionPhotosTable>();
 			}
 
-			if(PikcupVehiclePhoto != null && PikcupVehiclePhoto.Count > 0)
+			if(PickupVehiclePhoto != null && PickupVehiclePhoto.Count > 0)
 	            {
 					if (_inspectionModel.IsEditMode == "true")
                     {
-                        _inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos = PikcupVehiclePhoto.ToList();
+                        _inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos = PickupVehiclePhoto.ToList();
                     }
                     else
                     {
-                    	_inspectionModel.VehicleInfo.Last().InspectionPhotos = PikcupVehiclePhoto.ToList();
+                    	_inspectionModel.VehicleInfo.Last().InspectionPhotos = PickupVehiclePhoto.ToList();
                 	}
                	}
 			AppendAllDeliveryInspectionPhotos(_allInspectionPhotosModel);
@@ -1013,7 +1013,7 @@ namespace ZenveZa
 		{
 			// A saved draft keeps its files. Otherwise, confirming back deletes this step's photos
 			// before closing.
-			if (_inspectionModel.SaveAsDraftStatus == 1)
+			if (_inspectionModel.SaveAsDraftStatus == (int)DraftStatus.SaveAsDraft)
 			{
 				RemoveNavigationMessage();
 				this.navigationSVC.Close(this);
@@ -1038,12 +1038,12 @@ namespace ZenveZa
 		{
             // The new extra location takes the next number after the highest location in use, so
             // it never matches one still in the list. For example, with 13 the highest, it is 14.
-            var maxCountOfLocations = AllInspectionPhotosModel.Max(i => i.LocationType) + 1;
-            var model = CreateInitialPhotoModel((EnumLocationTypes)maxCountOfLocations, CellType.AdditionalPhoto);
-            AllInspectionPhotosModel.Add(model);
-            var model2 = CreateInitialPhotoModel((EnumLocationTypes)maxCountOfLocations, CellType.Note);
-            AllInspectionPhotosModel.Add(model2);
-			DoTakePictureCommand(maxCountOfLocations, CellType.AdditionalPhoto);
+            var locationType = AllInspectionPhotosModel.Max(i => i.LocationType) + 1;
+            var additionalInspectionPhotosViewModel = CreateInitialPhotoModel((EnumLocationTypes)locationType, CellType.AdditionalPhoto);
+            AllInspectionPhotosModel.Add(additionalInspectionPhotosViewModel);
+            var noteInspectionPhotosViewModel = CreateInitialPhotoModel((EnumLocationTypes)locationType, CellType.Note);
+            AllInspectionPhotosModel.Add(noteInspectionPhotosViewModel);
+			DoTakePictureCommand(locationType, CellType.AdditionalPhoto);
 		}
 
 		private MvxCommand<int> _showNoteCommand;
@@ -1069,12 +1069,12 @@ namespace ZenveZa
             // note was requested, so ShowNextScreen runs the note branch on return.
             var photoViewModel = AllInspectionPhotosModel.Where(i => i.LocationType == locationType && i.CellType == (int)CellType.Note).FirstOrDefault();
 			var addPhotoViewModel = AllInspectionPhotosModel.Where(i => i.LocationType == locationType && i.CellType == (int)CellType.AdditionalPhoto).FirstOrDefault();
-			int photoType = 1;
+			int photoType = (int)CellType.Photo;
 			IsNotePressed = true;
 			if (addPhotoViewModel != null)
 			{
 				IsNotePressed = false;
-				photoType = 2;
+				photoType = (int)CellType.AdditionalPhoto;
 			}
 			currLocationType = locationType;
 			Mvx.IoCProvider.Resolve<INavigationParameter>().Parameter = new Dictionary<string, object>

@@ -37,7 +37,7 @@ namespace ZenveZa
         /// <summary>
         /// Returns null when index is negative or past the end, and also for a null element.
         /// </summary>
-        public static object GetObjecstAtIndex(this IEnumerable source, int index)
+        public static object GetObjectAtIndex(this IEnumerable source, int index)
         {
             int i = 0;
             var enumerator = source.GetEnumerator();

@@ -379,7 +379,7 @@ namespace ZenveZa
             navigationSVC.Close(this);
         }
 
-        public TrulyObservableCollection<InspectionPhotosViewModel> ConvertInpectionTableToInseptionPhotosViewModel(List<InspectionPhotosTable> InspectionPhotos)
+        public TrulyObservableCollection<InspectionPhotosViewModel> ConvertInspectionTableToInspectionPhotosViewModel(List<InspectionPhotosTable> InspectionPhotos)
         {
             var newList = new TrulyObservableCollection<InspectionPhotosViewModel>();
             foreach (var photos in InspectionPhotos)
@@ -419,7 +419,6 @@ namespace ZenveZa
 
             inspTable.CarrierInfo = vm.CarrierInfo;
             inspTable.VehicleInfo = vm.VehicleInfo;
-            var photosLists = inspTable.VehicleInfo.Where(i => i.InspectionPhotos == vm.InspectionPhotos);
 
             inspTable.InspectionId = vm.InspectionId;
             inspTable.OrderId = vm.OrderId;

@@ -31,7 +31,7 @@ namespace ZenveZa
         public InspectionPhotosViewModel _inspectionPhotoModel;
         private InspectionsTable _inspectionModel;
         IMvxMessenger _messenger;
-        readonly MvxSubscriptionToken _currentCountryMessage;
+        readonly MvxSubscriptionToken _locationMessageToken;
         public SACLocationUtility locationModel = null;
         public bool IsRecapture = false;
         public int MaxLengthLocations;
@@ -59,7 +59,7 @@ namespace ZenveZa
             DoInitialSetup();
             _messenger = Mvx.IoCProvider.Resolve<IMvxMessenger>();
             locationModel = new SACLocationUtility(watcher);
-            _currentCountryMessage = _messenger.SubscribeOnMainThread<SACLocationMessage>(GetLocationDetails);
+            _locationMessageToken = _messenger.SubscribeOnMainThread<SACLocationMessage>(GetLocationDetails);
         }
 
         public void AddCommonUI()
@@ -84,7 +84,7 @@ namespace ZenveZa
                 if (_inspectionModel.VehicleInfo.Last().InspectionPhotos == null && (_inspectionModel.IsEditMode == null || _inspectionModel.IsEditMode == "false"))
                     _inspectionModel.VehicleInfo.Last().InspectionPhotos = new List<InspectionPhotosTable>();
                 else
-                    _allInspectionPhotosModel = ConvertInpectionTableToInseptionPhotosViewModel(_inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos);
+                    _allInspectionPhotosModel = ConvertInspectionTableToInspectionPhotosViewModel(_inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos);
             }
             CreateInitialModelsForLocations();
             AddCommonUI();
@@ -171,8 +171,7 @@ namespace ZenveZa
             // again.
             if (nav.LocationType > 0)
             {
-                var locationType = nav.LocationType;
-                await DoTakePictureCommand(locationType, CellType.Photo);
+                await DoTakePictureCommand(nav.LocationType, CellType.Photo);
             }
             nav = null;
         }
@@ -359,9 +358,9 @@ namespace ZenveZa
         public async Task TakeAndSavePicture(int locationType)
         {
             string filePath;
-            // The name uses milliseconds (ticks / 10000), so shots of the same spot taken in
+            // The name uses milliseconds, so shots of the same spot taken in
             // different milliseconds get different file names.
-            var ticksAsLong = DateTime.Now.Ticks / 10000;
+            var ticksAsLong = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
             var fileName = "Location" + locationType + "_" + ticksAsLong + ".Jpeg";
             Mvx.IoCProvider.Resolve<LocationNavigationParameter>().LocationType = 0;
             if (CrossMedia.Current.IsCameraAvailable)
@@ -403,7 +402,7 @@ namespace ZenveZa
                     // removing rows.
                     if (IsRecapture == true)
                     {
-                        RemoveFolderAndFilePath(locationType, 2);
+                        RemoveFolderAndFilePath(locationType, (int)PhotoOperation.ReCapture);
                         IsRecapture = false;
                     }
                     filePath = string.Empty;
@@ -481,7 +480,7 @@ namespace ZenveZa
             // write leaves no file for this shot.
             fileStore.DeleteFile(file.Path);
 
-            var ticksAsLong = DateTime.Now.Ticks / 10000;
+            var ticksAsLong = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
             var fileName = "Location" + locationType + "_" + ticksAsLong + ".Jpeg";
 
             var folderfileName = $"{ _inspectionModel.OrderId}";
@@ -539,7 +538,7 @@ namespace ZenveZa
             IMvxFileStore fileStore = Mvx.IoCProvider.Resolve<IMvxFileStore>();
             fileStore.DeleteFile(file.Path);
 
-            var ticksAsLong = DateTime.Now.Ticks / 10000;
+            var ticksAsLong = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
             var fileName = "Location" + locationType + "_" + ticksAsLong + ".Jpeg";
             string folderPath = GetImageFolderPath();
             return System.IO.Path.Combine(folderPath, fileName);
@@ -612,7 +611,7 @@ namespace ZenveZa
                 item.FilePath = "";
                 if (item.CellType == (int)CellType.AdditionalPhoto)
                 {
-                    if (operation == 1)
+                    if (operation == (int)PhotoOperation.Remove)
                     {
                         foreach (InspectionPhotosViewModel aInspectionPhotosViewModel in viewModels)
                             _allInspectionPhotosModel.Remove(aInspectionPhotosViewModel);
@@ -634,7 +633,7 @@ namespace ZenveZa
 
         public void DoRemovePictureCommand(int locationType)
         {
-            RemoveFolderAndFilePath(locationType, 1);
+            RemoveFolderAndFilePath(locationType, (int)PhotoOperation.Remove);
         }
 
         MvxAsyncCommand<int> _reTakePictureCommand;
@@ -743,7 +742,7 @@ namespace ZenveZa
                 // read from locationMessage here.
                 locationModel.ShowError(locationMessage.ErrorString);
             }
-            _messenger.Unsubscribe<SACLocationMessage>(_currentCountryMessage);
+            _messenger.Unsubscribe<SACLocationMessage>(_locationMessageToken);
         }
 
         ICommand _nextCommand;
@@ -830,7 +829,7 @@ namespace ZenveZa
         {
             get
             {
-                _saveAsDraftCommand = _saveAsDraftCommand ?? new MvxCommand(DoSaveAsDriftCommand);
+                _saveAsDraftCommand = _saveAsDraftCommand ?? new MvxCommand(DoSaveAsDraftCommand);
                 return _saveAsDraftCommand;
             }
         }
@@ -839,7 +838,7 @@ namespace ZenveZa
         /// The vehicle's list is cleared first, as DoNextCommand does, so the rows replace what the
         /// vehicle already holds.
         /// </summary>
-        public void DoSaveAsDriftCommand()
+        public void DoSaveAsDraftCommand()
         {
             _inspectionModel.SaveAsDraftStatus = (int)DraftStatus.SaveAsDraft;
             ClearVehiclePhotos();
@@ -927,9 +926,9 @@ namespace ZenveZa
         {
             var noteItem = _allInspectionPhotosModel.Where(i => i.LocationType == locationType && i.CellType == (int)CellType.Note).FirstOrDefault();
             var item = _allInspectionPhotosModel.Where(i => i.LocationType == locationType && i.CellType == (int)CellType.AdditionalPhoto).FirstOrDefault();
-            var cellType = 1;
+            var cellType = (int)CellType.Photo;
             if (item != null)
-                cellType = 2;
+                cellType = (int)CellType.AdditionalPhoto;
             var navigation = Mvx.IoCProvider.Resolve<INavigationParameter>();
             Dictionary<string, object> navigationparameters = new Dictionary<string, object>();
             navigationparameters.Add("locationId", locationType);
