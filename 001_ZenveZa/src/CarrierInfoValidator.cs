@@ -37,7 +37,7 @@ namespace ZenveZa
             {
                 // Order status 0 means an estimated delivery date is expected. Any other status
                 // means an actual delivery date is expected.
-                if (orderStatus == 0)
+                if (orderStatus == (int)InspectionStatus.Pickup)
                 {
                     ErrorMessage = "Validator_Carrier_EmptyEDeliveryDate";
                 }
@@ -51,7 +51,7 @@ namespace ZenveZa
                 // DateTime.Parse uses the current culture and throws on text it cannot read.
                 var fromDate = System.DateTime.Parse(_carrierInforModel.PickUpDate);
 
-                if (orderStatus == 0)
+                if (orderStatus == (int)InspectionStatus.Pickup)
                 {
                     // Compares against EDelivaryDate, so the caller must have copied the picked
                     // date into the model first.

@@ -21,10 +21,10 @@ namespace ZenveZa
         public int LocationType { get; set; }
         public string PhotoDate { get; set; }
         /// <summary>
-        /// Defaults to 1 and Note to "Note" when a row is built in code, unless a caller overrides
+        /// Defaults to Photo and Note to "Note" when a row is built in code, unless a caller overrides
         /// them.
         /// </summary>
-        private int _cellType = 1;
+        private int _cellType = (int)ZenveZa.CellType.Photo;
         public int CellType
         {
             get

@@ -373,8 +373,7 @@ namespace ZenveZa
 
                 if (existingRecord != null)
                 {
-                    var se = existingRecord;
-                    CurrOrderStatus = se.OrderStatus;
+                    CurrOrderStatus = existingRecord.OrderStatus;
                     // A pickup never reuses an existing id, and neither does a submitted or
                     // printed order: each gets a numbered copy. Any other existing delivery goes
                     // on with the stored record as the pending one.
@@ -394,7 +393,7 @@ namespace ZenveZa
                         {
                             _pendingInspModel = new InspectionsTable();
                         }
-                        _pendingInspModel = se;
+                        _pendingInspModel = existingRecord;
 
                         await InsertInspectionDetail(CurrOrderStatus);
 
@@ -563,7 +562,7 @@ namespace ZenveZa
             SACCommonUtility.Instance.ShowProgressBar("Common_Progress_Message");
             // Only pickup inspections are listed. Rows with SaveAsDraftStatus 1 are left out
             // below.
-            ObservableCollection<InspectionsTable> tableOrders = new ObservableCollection<InspectionsTable>((await SACTableManipulations.Instance.GetAllData<InspectionsTable>()).Where(i => (i as InspectionsTable).InspectionState == (int)InspectionTypes.Pickup).ToList());
+            ObservableCollection<InspectionsTable> tableOrders = new ObservableCollection<InspectionsTable>((await SACTableManipulations.Instance.GetAllData<InspectionsTable>()).Where(i => i.InspectionState == (int)InspectionTypes.Pickup).ToList());
 
             if (tableOrders != null && tableOrders.Count > 0)
             {
@@ -571,7 +570,7 @@ namespace ZenveZa
                 AllOrders.Clear();
                 foreach (InspectionViewModel model in ConvertInspectionTableModelToViewModel(tableOrders, null, true))
                 {
-                    if (model.SaveAsDraftStatus != 1)
+                    if (model.SaveAsDraftStatus != (int)DraftStatus.SaveAsDraft)
                     {
                         AllOrders.Add(model);
                     }

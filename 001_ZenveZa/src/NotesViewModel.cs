@@ -24,21 +24,21 @@ namespace ZenveZa
         public NotesViewModel()
         {
            INavigationParameter navigationParameter = Mvx.IoCProvider.Resolve<INavigationParameter>();
-            Dictionary<string, object> arr = navigationParameter.Parameter as Dictionary<string, object>;
+            Dictionary<string, object> parameters = navigationParameter.Parameter as Dictionary<string, object>;
 
-            if (arr != null)
+            if (parameters != null)
             {
                 // These casts throw if a key is missing or holds a value of another type; the
                 // caller must supply all four keys.
-                Phototype = (int)arr["aPhotoType"];
-                CurrLocationId = (int)arr["locationId"];
-                InspectionStatus = (int)arr["aInspectionStatus"];
-                Note = arr["strNote"] as string;
+                Phototype = (int)parameters["aPhotoType"];
+                CurrLocationId = (int)parameters["locationId"];
+                InspectionStatus = (int)parameters["aInspectionStatus"];
+                Note = parameters["strNote"] as string;
             }
 
             // The dictionary is written back so the shared parameter keeps it while this screen is
             // open.
-            navigationParameter.Parameter = arr;
+            navigationParameter.Parameter = parameters;
             AddCommonUI();
 
         }

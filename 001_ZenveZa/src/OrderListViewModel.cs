@@ -116,7 +116,7 @@ namespace ZenveZa
 
             foreach (InspectionViewModel model in ConvertInspectionTableModelToViewModel(tableOrders, this, false))
             {
-                if (model.SaveAsDraftStatus != 1)
+                if (model.SaveAsDraftStatus != (int)DraftStatus.SaveAsDraft)
                 {
                     AllOrders.Add(model);
                 }

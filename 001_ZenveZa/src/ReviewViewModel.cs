@@ -45,12 +45,12 @@ namespace ZenveZa
                 ShowFooterButtons = (param["showFooter"] as bool?).GetValueOrDefault();
             }
 
-            if (InspectionModel != null && InspectionModel != null)
+            if (InspectionModel != null)
             {
                 var carrier = _inspectionModel.CarrierInfo;
                 // Status 0 shows the estimated delivery date (EDelivaryDate). Every other status
                 // shows the actual DelivaryDate.
-                if (_inspectionModel.OrderStatus == 0)
+                if (_inspectionModel.OrderStatus == (int)InspectionStatus.Pickup)
                 {
                     this.DateValue = carrier.EDelivaryDate;
                 }
@@ -59,8 +59,6 @@ namespace ZenveZa
                     this.DateValue = carrier.DelivaryDate;
                 }
                 this.OrderStatus = this.InspectionModel.OrderStatus;
-
-                var photosLists = InspectionModel.VehicleInfo.SelectMany(s => s.InspectionPhotos);
 
             }
 
@@ -110,7 +108,7 @@ namespace ZenveZa
                 viewmodel.InspectionPhotos = data.InspectionPhotos;
                 viewmodel.FullVehicleName = data.Make + " " + data.Model;
                 viewmodel.PickupDate = InspectionModel.CarrierInfo.PickUpDate;
-                if (InspectionModel.OrderStatus == 0)
+                if (InspectionModel.OrderStatus == (int)InspectionStatus.Pickup)
                 {
                     viewmodel.DeliveryDate = InspectionModel.CarrierInfo.EDelivaryDate;
                 }
@@ -147,19 +145,19 @@ namespace ZenveZa
                     veh.PickupList = new List<InspectionPhotosTable>();
                     // InspectionType 0 is a pickup photo and 1 is a delivery photo. Status 0 shows
                     // pickup only, status 3 shows both, and any other status shows delivery only.
-                    if (_inspectionModel.OrderStatus == 0)
+                    if (_inspectionModel.OrderStatus == (int)InspectionStatus.Pickup)
                     {
 
-                        veh.PickupList = photos.ToList().Where(i => i.InspectionType == 0).ToList();
+                        veh.PickupList = photos.ToList().Where(i => i.InspectionType == (int)InspectionTypes.Pickup).ToList();
                     }
-                    else if (_inspectionModel.OrderStatus == 3)
+                    else if (_inspectionModel.OrderStatus == (int)InspectionStatus.Complete)
                     {
-                        veh.PickupList = photos.ToList().Where(i => i.InspectionType == 0).ToList();
-                        veh.DeliveryList = photos.ToList().Where(i => i.InspectionType == 1).ToList();
+                        veh.PickupList = photos.ToList().Where(i => i.InspectionType == (int)InspectionTypes.Pickup).ToList();
+                        veh.DeliveryList = photos.ToList().Where(i => i.InspectionType == (int)InspectionTypes.Delivery).ToList();
                     }
                     else
                     {
-                        veh.DeliveryList = photos.ToList().Where(i => i.InspectionType == 1).ToList();
+                        veh.DeliveryList = photos.ToList().Where(i => i.InspectionType == (int)InspectionTypes.Delivery).ToList();
                     }
 
                 }
@@ -322,7 +320,7 @@ namespace ZenveZa
         {
             // A still-pending pickup (status 0) asks other screens to reload this order before it
             // is saved.
-            if (_inspectionModel.OrderStatus == 0)
+            if (_inspectionModel.OrderStatus == (int)InspectionStatus.Pickup)
             {
                 FireMessageToUpdateScreen(_inspectionModel.OrderId);
             }
@@ -346,7 +344,7 @@ namespace ZenveZa
         /// </summary>
         public void DoSendReportCommand(string pdfPath)
         {
-            if (_inspectionModel.OrderStatus == 0)
+            if (_inspectionModel.OrderStatus == (int)InspectionStatus.Pickup)
             {
                 FireMessageToUpdateScreen(_inspectionModel.OrderId);
             }
@@ -362,9 +360,9 @@ namespace ZenveZa
         /// </summary>
         public async Task UpdateAllInspId()
         {
-            _inspectionModel.OrderStatus = 3;
+            _inspectionModel.OrderStatus = (int)InspectionStatus.Complete;
 
-            string orderStatusString = _inspectionModel.InspectionState == 0 ? this["OrderList_Label_PickupText"] : this["OrderList_Label_DeliveryText"]; 
+            string orderStatusString = _inspectionModel.InspectionState == (int)InspectionTypes.Pickup ? this["OrderList_Label_PickupText"] : this["OrderList_Label_DeliveryText"]; 
            
              string fullName = string.Format("{0} - {1}", orderStatusString, _inspectionModel.OrderId);
             _inspectionModel.FullOrderName = fullName;
@@ -384,22 +382,22 @@ namespace ZenveZa
         {
             this.ShowProgressBar("Common_Progress_Message");
             _inspectionModel.PDFPath = pdfPath;
-            _inspectionModel.SaveAsDraftStatus = 0;
+            _inspectionModel.SaveAsDraftStatus = (int)DraftStatus.Completed;
 
             // Pickup-state inspections are saved with status 0 and already-complete ones (status
             // 3) keep their status. Every other case is saved as status 2.
-            if (_inspectionModel.InspectionState == 0)
+            if (_inspectionModel.InspectionState == (int)InspectionTypes.Pickup)
             {
-                _inspectionModel.OrderStatus = 0;
+                _inspectionModel.OrderStatus = (int)InspectionStatus.Pickup;
                 SaveInspToDatabase();
             }
-            else if (_inspectionModel.OrderStatus == 3)
+            else if (_inspectionModel.OrderStatus == (int)InspectionStatus.Complete)
             {
                 SaveInspToDatabase();
             }
             else
             {
-                _inspectionModel.OrderStatus = 2;
+                _inspectionModel.OrderStatus = (int)InspectionStatus.Delivery;
                 SaveInspToDatabase();
             }
 
@@ -437,7 +435,7 @@ namespace ZenveZa
         {
             // Parses the delivery date matching the status and throws FormatException on an
             // unparsable value. The result is not used afterwards.
-            var endDate = _inspectionModel.OrderStatus == 0 ? DateTime.Parse(_inspectionModel.CarrierInfo.EDelivaryDate) : DateTime.Parse(_inspectionModel.CarrierInfo.DelivaryDate);
+            var endDate = _inspectionModel.OrderStatus == (int)InspectionStatus.Pickup ? DateTime.Parse(_inspectionModel.CarrierInfo.EDelivaryDate) : DateTime.Parse(_inspectionModel.CarrierInfo.DelivaryDate);
             //Preference Initialization (For Rating Purpose)
             var currentCycleStarDate = DateTime.Now;
             // Starts a new rating cycle from the moment of saving.
@@ -479,7 +477,7 @@ namespace ZenveZa
             message.Parameter = _inspectionModel.OrderId;
             // Status 0 sends the estimated delivery date and other statuses send the actual one,
             // the same rule as the screen's DateValue.
-            message.date = _inspectionModel.OrderStatus == 0 ? _inspectionModel.CarrierInfo.EDelivaryDate : _inspectionModel.CarrierInfo.DelivaryDate;
+            message.date = _inspectionModel.OrderStatus == (int)InspectionStatus.Pickup ? _inspectionModel.CarrierInfo.EDelivaryDate : _inspectionModel.CarrierInfo.DelivaryDate;
             messenger.Publish(message);
         }
     }

@@ -37,9 +37,8 @@ namespace ZenveZa
         /// <param name="emailAddress">Email address.</param>
         public bool ValidateEmail(string emailAddress)
         {
-            string email = emailAddress;
             Regex regex = new Regex("^([\\w\\.\\-]+)@([\\w\\-]+)((\\.(\\w){2,})+)$");
-            Match match = regex.Match(email);
+            Match match = regex.Match(emailAddress);
             return match.Success;
         }
 
@@ -51,11 +50,10 @@ namespace ZenveZa
         /// <param name="phoneNumber">Phone number.</param>
         public bool ValidatePhoneNumber(string phoneNumber)
         {
-            string number = phoneNumber;
             // Requires the prefix "+91", an optional dash or space, then exactly 10 digits. For
             // example "+91 9876543210" matches.
             Regex regex = new Regex("^(\\+91[\\-\\s]?)\\d{10}$");
-            Match match = regex.Match(number);
+            Match match = regex.Match(phoneNumber);
             return match.Success;
         }
 

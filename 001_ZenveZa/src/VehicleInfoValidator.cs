@@ -44,7 +44,7 @@ namespace ZenveZa
             {
                 // Status 0 expects the estimated delivery date. Any other status expects the
                 // actual delivery date.
-                if (orderStatus == 0)
+                if (orderStatus == (int)InspectionStatus.Pickup)
                 {
                     ErrorMessage = "Validator_Carrier_EmptyEDeliveryDate";
                 }
@@ -59,7 +59,7 @@ namespace ZenveZa
                 // the current culture can read.
                 var fromDate = System.DateTime.Parse(_carrierInforModel.PickUpDate);
 
-                if (orderStatus == 0)
+                if (orderStatus == (int)InspectionStatus.Pickup)
                 {
                     var toDate = System.DateTime.Parse(_carrierInforModel.EDelivaryDate);
 

@@ -40,7 +40,7 @@ namespace ZenveZa.ViewModels
 
                 // Status 0 restores the estimated date. Otherwise the actual date is restored only
                 // when one was saved.
-                if (_inspectionModel.OrderStatus == 0)
+                if (_inspectionModel.OrderStatus == (int)InspectionStatus.Pickup)
                 {
                     DateValue = _carrierInfoModel.EDelivaryDate;
                 }
@@ -75,7 +75,7 @@ namespace ZenveZa.ViewModels
 		/// <param name="dateSelected">Date selected.</param>
         public void SetDateValues(string dateSelected)
         {
-            if (_inspectionModel.OrderStatus == 0)
+            if (_inspectionModel.OrderStatus == (int)InspectionStatus.Pickup)
             {
                 _carrierInfoModel.EDelivaryDate = dateSelected;
             }
@@ -192,7 +192,7 @@ namespace ZenveZa.ViewModels
             get
             {
                 // Any non-zero inspection state is treated as a delivery inspection.
-                if (_inspectionModel.InspectionState != 0)
+                if (_inspectionModel.InspectionState != (int)InspectionTypes.Pickup)
                 {
                     return "Landing_Label_DeliveryTitle";
                 }
@@ -230,7 +230,7 @@ namespace ZenveZa.ViewModels
             var validator = new CarrierInfoValidator(LabelDateTitle, dateSelected);
             // Status 0 runs the full carrier checks. Other statuses check only that a delivery
             // date was picked.
-            if (_inspectionModel.OrderStatus == 0)
+            if (_inspectionModel.OrderStatus == (int)InspectionStatus.Pickup)
             {
                 if (validator.Validate(_carrierInfoModel, _inspectionModel.OrderStatus))
                 {

@@ -64,12 +64,12 @@ namespace ZenveZa.ViewModels
         /// </summary>
         public async void CheckIfUserExist()
 		{
-			var obj = await SACTableManipulations.Instance.GetLastestInsertedRecord<UserProfileTable>();
-			if (obj != null)
+			var savedUser = await SACTableManipulations.Instance.GetLastestInsertedRecord<UserProfileTable>();
+			if (savedUser != null)
 			{
-				this.UserProfileModel = obj;
-				App.User = obj;
-				App.IsGeoTagging = obj.IsGeoTagging;
+				this.UserProfileModel = savedUser;
+				App.User = savedUser;
+				App.IsGeoTagging = savedUser.IsGeoTagging;
 			}
 		}
 		public UserProfileTable UserProfileModel
@@ -214,12 +214,12 @@ namespace ZenveZa.ViewModels
 			nav.Parameter = _inspectionModel;
 			// Status 0, several vehicles or status 2 all open the vehicle list; only a
 			// single-vehicle order in any other status goes straight to photo upload.
-			if (_inspectionModel.OrderStatus == 0)
+			if (_inspectionModel.OrderStatus == (int)InspectionStatus.Pickup)
 			{
 				this.navigationSVC.Navigate<VehicleListViewModel>();
 			}
 			else if ((_inspectionModel.VehicleInfo != null && _inspectionModel.VehicleInfo.Count > 1)
-				|| _inspectionModel.OrderStatus == 2)
+				|| _inspectionModel.OrderStatus == (int)InspectionStatus.Delivery)
 			{
 				this.navigationSVC.Navigate<VehicleListViewModel>();
 			}
@@ -248,8 +248,8 @@ namespace ZenveZa.ViewModels
 				var nav = Mvx.IoCProvider.Resolve<INavigationParameter>();
                 // Set on the model directly so the change raises no property event, while
                 // InspectionState below does.
-                _inspectionModel.OrderStatus = 1;
-				this.InspectionState = 1;
+                _inspectionModel.OrderStatus = (int)InspectionStatus.PendingDelivery;
+				this.InspectionState = (int)InspectionTypes.Delivery;
 				nav.Parameter = _inspectionModel;
 
 				if (_inspectionModel.VehicleInfo != null && _inspectionModel.VehicleInfo.Count > 1)

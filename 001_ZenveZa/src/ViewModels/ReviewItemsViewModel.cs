@@ -16,17 +16,17 @@ namespace ZenveZa.ViewModels
 		/// </summary>
 		public ReviewItemsViewModel()
 		{
-			var dic = Mvx.IoCProvider.Resolve<INavigationParameter>();
-			var parameters = dic.Parameter as Dictionary<string,object>;
+			var navigationParameter = Mvx.IoCProvider.Resolve<INavigationParameter>();
+			var parameters = navigationParameter.Parameter as Dictionary<string,object>;
 			if(parameters != null)
 			{
 				// The indexer throws if the dictionary has no "inspection" key.
 				_inspectionModel = parameters["inspection"] as InspectionsTable;
 			}
 
-			if (dic.Parameter != null && dic.Parameter is InspectionsTable)
+			if (navigationParameter.Parameter != null && navigationParameter.Parameter is InspectionsTable)
 			{
-				_inspectionModel = dic.Parameter as InspectionsTable;
+				_inspectionModel = navigationParameter.Parameter as InspectionsTable;
 			}
 		}
 
@@ -84,7 +84,7 @@ namespace ZenveZa.ViewModels
 		/// </summary>
 		public string TextFieldPlaceHolderConditional
 		{
-			get { return (_inspectionModel.OrderStatus != 0 ? this["Carrier_TextFieldPlaceHolder_Optional"] : this["Common_TextFieldPlaceHolder_Required"]); }
+			get { return (_inspectionModel.OrderStatus != (int)InspectionStatus.Pickup ? this["Carrier_TextFieldPlaceHolder_Optional"] : this["Common_TextFieldPlaceHolder_Required"]); }
 		}
 
 		/// <summary>
@@ -98,13 +98,13 @@ namespace ZenveZa.ViewModels
 			set
 			{
 				_dateValue = value;
-				if (_dateValue != null && _inspectionModel.OrderStatus != 0)
+				if (_dateValue != null && _inspectionModel.OrderStatus != (int)InspectionStatus.Pickup)
 				{
 					// DateTime.Parse uses the current culture and throws on text it cannot read.
-					var val1 = DateTime.Parse(_dateValue);
-					if (val1 < DateTime.Now)
+					var date = DateTime.Parse(_dateValue);
+					if (date < DateTime.Now)
 					{
-						if ((DateTime.Now - val1).TotalDays > 3 && !IsAlertShown)
+						if ((DateTime.Now - date).TotalDays > 3 && !IsAlertShown)
 						{
 							ShowAlert(this["Common_Alert_Title"], this["Carrier_AlertMessage_DeliveryDate"]);
 						}
@@ -121,7 +121,7 @@ namespace ZenveZa.ViewModels
 		/// </summary>
 		public string LabelDateTitle
 		{
-            get { return (_inspectionModel.OrderStatus != 0 ? this["Carrier_Label_DeliveryDate"] : this["Carrier_Label_EDeliveryDate"]); }
+            get { return (_inspectionModel.OrderStatus != (int)InspectionStatus.Pickup ? this["Carrier_Label_DeliveryDate"] : this["Carrier_Label_EDeliveryDate"]); }
 		}
 
 		public string LabelContactNumber

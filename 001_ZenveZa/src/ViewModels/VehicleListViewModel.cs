@@ -66,13 +66,13 @@ namespace ZenveZa.ViewModels
             BaseScreenTitle = TextScreenTitle;
             // Status 0 and 2 are the editable states: add button, previous button and review text.
             // Any other status is read-only and only leads on to photos.
-            if (_inspectionModel.OrderStatus == 0)
+            if (_inspectionModel.OrderStatus == (int)InspectionStatus.Pickup)
             {
                 IsRightBtnVisible = true;
                 _isPreviousButtonVisible = true;
                 _nextButtonText = ButtonreviewTitle;
             }
-            else if (_inspectionModel.OrderStatus == 2)
+            else if (_inspectionModel.OrderStatus == (int)InspectionStatus.Delivery)
             {
                 IsRightBtnVisible = true;
                 _isPreviousButtonVisible = true;
@@ -256,7 +256,7 @@ namespace ZenveZa.ViewModels
             _inspectionModel.IsEditMode = "true";
             // Editable orders open the vehicle form for the tapped row; other statuses go straight
             // to photo upload for it.
-            if (_inspectionModel.OrderStatus == 0 || _inspectionModel.OrderStatus == 2)
+            if (_inspectionModel.OrderStatus == (int)InspectionStatus.Pickup || _inspectionModel.OrderStatus == (int)InspectionStatus.Delivery)
             {
                 _inspectionModel.EditItemId = selectedItemId;
                 var navigation = MvvmCross.Mvx.IoCProvider.Resolve<INavigationParameter>();
@@ -280,15 +280,15 @@ namespace ZenveZa.ViewModels
         {
             get
             {
-                _saveAsDraftCommand = _saveAsDraftCommand ?? new MvxCommand(DoSaveAsDriftCommand);
+                _saveAsDraftCommand = _saveAsDraftCommand ?? new MvxCommand(DoSaveAsDraftCommand);
                 return _saveAsDraftCommand;
             }
         }
-        public void DoSaveAsDriftCommand()
+        public void DoSaveAsDraftCommand()
         {
             // Marks the order as a draft before it is written, so the stored row carries the draft
             // flag.
-            _inspectionModel.SaveAsDraftStatus = 1;
+            _inspectionModel.SaveAsDraftStatus = (int)DraftStatus.SaveAsDraft;
             SaveAsDraftToDatabase(_inspectionModel);
         }
         #endregion
@@ -324,7 +324,7 @@ namespace ZenveZa.ViewModels
             navigation.Parameter = navigationPara;
 
 
-            if (_inspectionModel.OrderStatus == 0 || _inspectionModel.OrderStatus == 2)
+            if (_inspectionModel.OrderStatus == (int)InspectionStatus.Pickup || _inspectionModel.OrderStatus == (int)InspectionStatus.Delivery)
             {
 
 
@@ -333,12 +333,12 @@ namespace ZenveZa.ViewModels
                 {
                     // Counts only photos with a file path whose CellType is 1 or 2; type 1 and
                     // type 0 are checked separately.
-                    var outSideInspectionPhotos = _inspectionModel.VehicleInfo[i].InspectionPhotos.Where(inspectionPhtoModel => inspectionPhtoModel.InspectionType == 1).Where(inspectionPhtoModel => inspectionPhtoModel.CellType == 1 || inspectionPhtoModel.CellType == 2).Where(inspectionPhtoModel => inspectionPhtoModel.FilePath != null);
-                    var insideInspectionPhotos = _inspectionModel.VehicleInfo[i].InspectionPhotos.Where(inspectionPhtoModel => inspectionPhtoModel.InspectionType == 0).Where(inspectionPhtoModel => inspectionPhtoModel.CellType == 1 || inspectionPhtoModel.CellType == 2).Where(inspectionPhtoModel => inspectionPhtoModel.FilePath != null);
+                    var deliveryInspectionPhotos = _inspectionModel.VehicleInfo[i].InspectionPhotos.Where(inspectionPhtoModel => inspectionPhtoModel.InspectionType == (int)InspectionTypes.Delivery).Where(inspectionPhtoModel => inspectionPhtoModel.CellType == (int)CellType.Photo || inspectionPhtoModel.CellType == (int)CellType.AdditionalPhoto).Where(inspectionPhtoModel => inspectionPhtoModel.FilePath != null);
+                    var pickupInspectionPhotos = _inspectionModel.VehicleInfo[i].InspectionPhotos.Where(inspectionPhtoModel => inspectionPhtoModel.InspectionType == (int)InspectionTypes.Pickup).Where(inspectionPhtoModel => inspectionPhtoModel.CellType == (int)CellType.Photo || inspectionPhtoModel.CellType == (int)CellType.AdditionalPhoto).Where(inspectionPhtoModel => inspectionPhtoModel.FilePath != null);
 
                     // An editable order accepts a vehicle with a qualifying photo of either
                     // inspection type.
-                    if (outSideInspectionPhotos.Count() > 0 || insideInspectionPhotos.Count() > 0)
+                    if (deliveryInspectionPhotos.Count() > 0 || pickupInspectionPhotos.Count() > 0)
                     {
                         vehicleInfoCount++;
                     }
@@ -363,7 +363,7 @@ namespace ZenveZa.ViewModels
                 {
                     // Non-editable orders accept only InspectionType 1 photos; type 0 photos do
                     // not count here.
-                    var photoWithFilePath = _inspectionModel.VehicleInfo[i].InspectionPhotos.Where(inspectionPhtoModel => inspectionPhtoModel.InspectionType == 1).Where(inspectionPhtoModel => inspectionPhtoModel.CellType == 1 || inspectionPhtoModel.CellType == 2)
+                    var photoWithFilePath = _inspectionModel.VehicleInfo[i].InspectionPhotos.Where(inspectionPhtoModel => inspectionPhtoModel.InspectionType == (int)InspectionTypes.Delivery).Where(inspectionPhtoModel => inspectionPhtoModel.CellType == (int)CellType.Photo || inspectionPhtoModel.CellType == (int)CellType.AdditionalPhoto)
                         .Where(inspectionPhtoModel => inspectionPhtoModel.FilePath != null).Count();
                     if (photoWithFilePath > 0)
                     {
