@@ -3,8 +3,8 @@
 // The app's resource ids, kept by hand in the form Xamarin.Android generates: one constant per
 // resource the code and the files under Resources/ name. Ids are numbered per type in name order
 // (Attribute 0x7f03, Drawable 0x7f07, Id 0x7f08, Layout 0x7f0b, Menu 0x7f0c, String 0x7f10,
-// Style 0x7f11, Xml 0x7f13); the draft list layout keeps the number DraftListView passes to
-// SetContentView, 2131427359 (0x7f0b001f). Layout and menu constants name the files
+// Style 0x7f11, Xml 0x7f13); the draft list layout keeps the number the app gave it,
+// 2131427359 (0x7f0b001f). Layout and menu constants name the files
 // Resources/layout/<name>.xml and Resources/menu/<name>.xml.
 //------------------------------------------------------------------------------
 

@@ -61,9 +61,9 @@ namespace ZenveZa.Droid.Views
                     curr.Month - 1, curr.Day);
                 // java.sql.Date takes years since 1900 and a zero-based month, e.g. 2024-03-05
                 // becomes (124, 2, 5).
-                var mindate = new Date(curr.Year - 1900, curr.Month - 1, curr.Day);
+                var maxdate = new Date(curr.Year - 1900, curr.Month - 1, curr.Day);
                 // MaxDate is set, so the user cannot choose a delivery date after today.
-                dateDialog.DatePicker.MaxDate = mindate.Time;
+                dateDialog.DatePicker.MaxDate = maxdate.Time;
                 dateDialog.Show();
             }
             else

@@ -90,8 +90,8 @@ namespace ZenveZa.Droid.Views
             }
             else
             {
-                bool isGetTag = false;
-                CheckDeviceLocation(isGetTag);
+                bool isAfterGeoTag = false;
+                CheckDeviceLocation(isAfterGeoTag);
             }
         }
 
@@ -117,9 +117,9 @@ namespace ZenveZa.Droid.Views
             {
                 if (result)
                 {
-                    bool isGetTag = true;
+                    bool isAfterGeoTag = true;
                     ViewModel.UserChangedGeoAccess(true);
-                    CheckDeviceLocation(isGetTag);
+                    CheckDeviceLocation(isAfterGeoTag);
                 }
             });
         }
@@ -181,8 +181,8 @@ namespace ZenveZa.Droid.Views
             if (position % 2 == 0)
             {
 
-                int nPosition = ViewModel.AllInspectionPhotosModel[position].LocationType;
-                ShowPhotoClickAction(nPosition);
+                int locationType = ViewModel.AllInspectionPhotosModel[position].LocationType;
+                ShowPhotoClickAction(locationType);
             }
             else
             {
@@ -287,7 +287,7 @@ namespace ZenveZa.Droid.Views
                 // matches adapter position FirstVisiblePosition + i.
                 for (int i = 0; i <= view.LastVisiblePosition - view.FirstVisiblePosition; i++)
                 {
-                    View v = ((ViewGroup)view).GetChildAt(i);
+                    View v = view.GetChildAt(i);
 
                     if (v != null)
                     {
@@ -321,7 +321,7 @@ namespace ZenveZa.Droid.Views
             int pos = view.FirstVisiblePosition;
             for (int i = 0; i <= view.LastVisiblePosition - view.FirstVisiblePosition; i++)
             {
-                View v = ((ViewGroup)view).GetChildAt(i);
+                View v = view.GetChildAt(i);
 
                 if (v != null)
                 {

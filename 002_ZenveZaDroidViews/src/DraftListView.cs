@@ -22,7 +22,7 @@ namespace ZenveZa.Droid.Views
         protected override void OnCreate(Bundle bundle)
         {
             base.OnCreate(bundle);
-            SetContentView(2131427359);
+            SetContentView(Resource.Layout.DraftListView);
         }
         /// <summary>
         /// Narrows the base view model to the draft list type; the cast throws if another view

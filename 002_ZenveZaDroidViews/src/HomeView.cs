@@ -52,7 +52,7 @@ namespace ZenveZa.Droid.Views
             // to whichever screen is in front.
             UserDialogs.Init(() =>
             {
-                return (Android.App.Activity)MvvmCross.Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>().Activity;
+                return MvvmCross.Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>().Activity;
             });
 
             initUI();
@@ -165,14 +165,14 @@ namespace ZenveZa.Droid.Views
         /// </summary>
         private async Task setLLVisibility()
         {
-            if (ViewModel.InspectionState == 0)
+            if (ViewModel.InspectionState == (int)InspectionTypes.Pickup)
             {
                 btn_PickUp.SetBackgroundResource(Resource.Drawable.inspection_tab_selected);
                 btn_Delivery.SetBackgroundResource(Resource.Drawable.inspection_tab_unselected);
                 txtPickUp.SetTextColor(Color.ParseColor("#FFFFFF"));
                 txt_Delivery.SetTextColor(Color.ParseColor("#036ea3"));
             }
-            else if (ViewModel.InspectionState == 1)
+            else if (ViewModel.InspectionState == (int)InspectionTypes.Delivery)
             {
                 btn_PickUp.SetBackgroundResource(Resource.Drawable.inspection_tab_unselected_left);
                 btn_Delivery.SetBackgroundResource(Resource.Drawable.inspection_list_selected);
@@ -236,16 +236,16 @@ namespace ZenveZa.Droid.Views
             // The same id serves as the PendingIntent request code and the notification id, so
             // each reminder stays separate instead of replacing the last.
             int id = Helpers.NotificationID.getID();
-            Intent intent1 = new Intent(Application.Context, typeof(SplashView));
+            Intent splashIntent = new Intent(Application.Context, typeof(SplashView));
             // Tapping the notification starts the splash screen as a new task and clears any
             // activities above it.
-            intent1.SetFlags(ActivityFlags.NewTask | ActivityFlags.ClearTop);
-            PendingIntent pendingIntent = PendingIntent.GetActivity(context, id, intent1, 0);
+            splashIntent.SetFlags(ActivityFlags.NewTask | ActivityFlags.ClearTop);
+            PendingIntent pendingIntent = PendingIntent.GetActivity(context, id, splashIntent, 0);
 
             Notification.Builder builder;
             // From API 26 a notification must name a channel; channel "1" is created below before
             // Notify is called.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 26)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 builder = new Notification.Builder(context)
                     .SetContentTitle("Ship a Car Direct")
@@ -268,7 +268,7 @@ namespace ZenveZa.Droid.Views
             }
             Notification notification = builder.Build();
             var notificationManager = context.GetSystemService(Context.NotificationService) as NotificationManager;
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 26)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 Java.Lang.ICharSequence name = new Java.Lang.String("Vehicle Delivery");
                 // Creating a channel that already exists is allowed, so this can run on every

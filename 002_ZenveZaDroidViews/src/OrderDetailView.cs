@@ -73,19 +73,19 @@ namespace ZenveZa.Droid.Views
             var fileUri = FileProvider.GetUriForFile(this, fileProviderAuthority, file);
 
             // Create formatted subject for PDF
-            var fileNameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(aPDFPath).Split(new[] { '(' }, 2);
-            string strsub = "";
-            if (fileNameWithoutExtension.Length > 1)
+            var fileNameParts = System.IO.Path.GetFileNameWithoutExtension(aPDFPath).Split(new[] { '(' }, 2);
+            string subject = "";
+            if (fileNameParts.Length > 1)
             {
-                string strtype = "";
-                int _lastIndex = fileNameWithoutExtension[1].LastIndexOf(')');
+                string orderId = "";
+                int _lastIndex = fileNameParts[1].LastIndexOf(')');
                 if (_lastIndex != -1)
                 {
-                    strtype = fileNameWithoutExtension[1].Remove(_lastIndex, 1);
+                    orderId = fileNameParts[1].Remove(_lastIndex, 1);
                 }
-                strsub = fileNameWithoutExtension[0] + " photos - " + strtype;
+                subject = fileNameParts[0] + " photos - " + orderId;
             }
-            emailIntent.PutExtra(Intent.ExtraSubject, strsub);
+            emailIntent.PutExtra(Intent.ExtraSubject, subject);
             // Lets the receiving mail app read the content URI of the attachment.
             emailIntent.AddFlags(ActivityFlags.GrantReadUriPermission);
             emailIntent.Selector = email;

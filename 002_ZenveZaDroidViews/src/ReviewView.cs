@@ -104,7 +104,7 @@ namespace ZenveZa.Droid.Views
                 await Task.Delay(500);
                 // For status 1 the inspection ids are updated before the PDF is built, so the
                 // report reflects the updated records.
-                if (ViewModel.OrderStatus == 1)
+                if (ViewModel.OrderStatus == (int)InspectionStatus.PendingDelivery)
                 {
                     await ViewModel.UpdateAllInspId();
                 }
@@ -153,8 +153,8 @@ namespace ZenveZa.Droid.Views
             // Lets the chosen mail app read the attachment through the content URI.
             email.AddFlags(ActivityFlags.GrantReadUriPermission);
             email.PutExtra(Intent.ExtraStream, fileUri);
-            var Imagefilters = ViewModel.InspectionModel.InspectionState == 0 ? "Pickup" : "Delivery";
-            string emailSubject = Imagefilters + " photos - " + ViewModel.InspectionModel.OrderId;
+            var inspectionTypeName = ViewModel.InspectionModel.InspectionState == (int)InspectionTypes.Pickup ? "Pickup" : "Delivery";
+            string emailSubject = inspectionTypeName + " photos - " + ViewModel.InspectionModel.OrderId;
 
             email.PutExtra(Intent.ExtraSubject, emailSubject);
             // Limit results to email clients only.
@@ -202,7 +202,6 @@ namespace ZenveZa.Droid.Views
             // Both dates are cut to day precision using the same "MMM dd, yyyy" format, so the
             // comparison ignores the time of day. A date string in any other format makes
             // ParseExact throw.
-            var dtfromdate = DateTime.Now.ToString("MMM dd, yyyy");
             DateTime fromdate = DateTime.ParseExact(date, "MMM dd, yyyy", null);
             
             DateTime CurrrentDateTime = DateTime.ParseExact(DateTime.Now.ToString("MMM dd, yyyy"), "MMM dd, yyyy", null);
@@ -232,7 +231,7 @@ namespace ZenveZa.Droid.Views
             PendingIntent contentIntent = PendingIntent.GetActivity(this, intNotificationID, intent, 0);
 
             Notification.Builder builder;
-            if ((int)Build.VERSION.SdkInt >= 26) // >= android 8.0
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 builder = new Notification.Builder(this)
                           .SetContentTitle("Vehicle Transport")
@@ -258,7 +257,7 @@ namespace ZenveZa.Droid.Views
            
             var notificationManager = GetSystemService(NotificationService) as NotificationManager;
 
-            if ((int)Build.VERSION.SdkInt >= 26)//API level 26 -- Android 8.0 (Oreo)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 Java.Lang.ICharSequence CName = new Java.Lang.String("Vehicle Delivery");
                 NotificationChannel channel = new NotificationChannel("1", CName, NotificationImportance.High);
@@ -309,8 +308,7 @@ namespace ZenveZa.Droid.Views
             cell.HorizontalAlignment = PdfPCell.ALIGN_LEFT;
             cell.Border = 0;
             cell.Colspan = 2;
-            // 550 points matches PHOTO_CELL_HEIGHT.
-            cell.FixedHeight = 550f;
+            cell.FixedHeight = PHOTO_CELL_HEIGHT;
         }
 
         public void SetCommonHeaderCellProperties(PdfPCell headerCell)
@@ -329,11 +327,10 @@ namespace ZenveZa.Droid.Views
 
         public string GeneratePDFPath()
         {
-            var Filepaths = ViewModel.InspectionModel.VehicleInfo.Select(i => i.InspectionPhotos[0].FilePath).ToString();
-            var Imagefilters = ViewModel.InspectionModel.InspectionState == 0 ? "Pickup" : "Delivery";
+            var inspectionTypeName = ViewModel.InspectionModel.InspectionState == (int)InspectionTypes.Pickup ? "Pickup" : "Delivery";
             // The file name has the form "Pickup(<OrderId>).pdf" or "Delivery(<OrderId>).pdf",
             // inside a folder named after the order id, so a newer report replaces the older one.
-            var filename = Imagefilters + "(" + ViewModel.InspectionModel.OrderId + ").pdf";
+            var filename = inspectionTypeName + "(" + ViewModel.InspectionModel.OrderId + ").pdf";
             var fileSystem = Mvx.IoCProvider.Resolve<MvvmCross.Plugin.File.IMvxFileStore>();
             var orderFolderPath = string.Format("{0}/{1}", App.SDCardPath, ViewModel.InspectionModel.OrderId);
             if (!fileSystem.FolderExists(orderFolderPath))
@@ -417,12 +414,12 @@ namespace ZenveZa.Droid.Views
         public void SetUserTable(PdfPTable table)
         {
             Phrase userHeaderPhrase = new Phrase();
-            userHeaderPhrase.Add(new Chunk(((ReviewItemsViewModel)ViewModel).LabelUserInfoTitle, MainHeaderFont));
+            userHeaderPhrase.Add(new Chunk(ViewModel.LabelUserInfoTitle, MainHeaderFont));
             PdfPCell cell = new PdfPCell(userHeaderPhrase);
             SetCommonHeaderCellProperties(cell);
             table.AddCell(cell);
 
-            PdfPCell cell2 = new PdfPCell(new Phrase(new Chunk(((ReviewItemsViewModel)ViewModel).LabelOrderIdTitle, RowTitleFont)));
+            PdfPCell cell2 = new PdfPCell(new Phrase(new Chunk(ViewModel.LabelOrderIdTitle, RowTitleFont)));
             SetCommonCellProperties(cell2, 30);
             table.AddCell(cell2);
 
@@ -430,7 +427,7 @@ namespace ZenveZa.Droid.Views
             SetCommonCellProperties(cell2_1, 30);
             table.AddCell(cell2_1);
 
-            PdfPCell cell3 = new PdfPCell(new Phrase(new Chunk(((ReviewItemsViewModel)ViewModel).LabelUserNameTitle, RowTitleFont)));
+            PdfPCell cell3 = new PdfPCell(new Phrase(new Chunk(ViewModel.LabelUserNameTitle, RowTitleFont)));
             SetCommonCellProperties(cell3, 30);
             table.AddCell(cell3);
 
@@ -438,7 +435,7 @@ namespace ZenveZa.Droid.Views
             SetCommonCellProperties(cell4, 30);
             table.AddCell(cell4);
 
-            PdfPCell cell5 = new PdfPCell(new Phrase(new Chunk(((ReviewItemsViewModel)ViewModel).LabelUserEmailTitle, RowTitleFont)));
+            PdfPCell cell5 = new PdfPCell(new Phrase(new Chunk(ViewModel.LabelUserEmailTitle, RowTitleFont)));
             SetCommonCellProperties(cell5, 30);
             table.AddCell(cell5);
 
@@ -450,11 +447,11 @@ namespace ZenveZa.Droid.Views
         public void SetCarrierTable(PdfPTable table)
         {
             Phrase userHeaderPhrase = new Phrase();
-            userHeaderPhrase.Add(new Chunk(((ReviewItemsViewModel)ViewModel).LabelCarrierTitle, MainHeaderFont));
+            userHeaderPhrase.Add(new Chunk(ViewModel.LabelCarrierTitle, MainHeaderFont));
             PdfPCell cell = new PdfPCell(userHeaderPhrase); SetCommonHeaderCellProperties(cell);
             table.AddCell(cell);
 
-            PdfPCell cell2 = new PdfPCell(new Phrase(new Chunk(((ReviewItemsViewModel)ViewModel).LabelCarrierName, RowTitleFont)));
+            PdfPCell cell2 = new PdfPCell(new Phrase(new Chunk(ViewModel.LabelCarrierName, RowTitleFont)));
             SetCommonCellProperties(cell2, 30);
             table.AddCell(cell2);
 
@@ -462,7 +459,7 @@ namespace ZenveZa.Droid.Views
             SetCommonCellProperties(cell3, 30);
             table.AddCell(cell3);
 
-            PdfPCell cell4 = new PdfPCell(new Phrase(new Chunk(((ReviewItemsViewModel)ViewModel).LabelDriverName, RowTitleFont)));
+            PdfPCell cell4 = new PdfPCell(new Phrase(new Chunk(ViewModel.LabelDriverName, RowTitleFont)));
             SetCommonCellProperties(cell4, 30);
             table.AddCell(cell4);
 
@@ -470,7 +467,7 @@ namespace ZenveZa.Droid.Views
             SetCommonCellProperties(cell5, 30);
             table.AddCell(cell5);
 
-            PdfPCell cell6 = new PdfPCell(new Phrase(new Chunk(((ReviewItemsViewModel)ViewModel).LabelPickupDate, RowTitleFont)));
+            PdfPCell cell6 = new PdfPCell(new Phrase(new Chunk(ViewModel.LabelPickupDate, RowTitleFont)));
             SetCommonCellProperties(cell6, 30);
             table.AddCell(cell6);
 
@@ -479,9 +476,9 @@ namespace ZenveZa.Droid.Views
             table.AddCell(cell7);
             // Status 0 shows the estimated delivery date. Every other status shows the actual
             // delivery date.
-            if (ViewModel.InspectionModel.OrderStatus == 0)
+            if (ViewModel.InspectionModel.OrderStatus == (int)InspectionStatus.Pickup)
             {
-                PdfPCell cell8 = new PdfPCell(new Phrase(new Chunk(((ReviewItemsViewModel)ViewModel).LabelEDeliveryDateTitle, RowTitleFont)));
+                PdfPCell cell8 = new PdfPCell(new Phrase(new Chunk(ViewModel.LabelEDeliveryDateTitle, RowTitleFont)));
                 SetCommonCellProperties(cell8, 30);
                 table.AddCell(cell8);
 
@@ -491,7 +488,7 @@ namespace ZenveZa.Droid.Views
             }
             else
             {
-                PdfPCell cell8 = new PdfPCell(new Phrase(new Chunk(((ReviewItemsViewModel)ViewModel).LabelDeliveryTitle, RowTitleFont)));
+                PdfPCell cell8 = new PdfPCell(new Phrase(new Chunk(ViewModel.LabelDeliveryTitle, RowTitleFont)));
                 SetCommonCellProperties(cell8, 30);
                 table.AddCell(cell8);
 
@@ -500,7 +497,7 @@ namespace ZenveZa.Droid.Views
                 table.AddCell(cell9);
             }
 
-            PdfPCell cell10 = new PdfPCell(new Phrase(new Chunk(((ReviewItemsViewModel)ViewModel).LabelContactNumber, RowTitleFont)));
+            PdfPCell cell10 = new PdfPCell(new Phrase(new Chunk(ViewModel.LabelContactNumber, RowTitleFont)));
             SetCommonCellProperties(cell10, 30);
             table.AddCell(cell10);
 
@@ -512,12 +509,12 @@ namespace ZenveZa.Droid.Views
         public void SetVehicleTable(PdfPTable table, int id)
         {
             Phrase vehicleHeaderPhrase = new Phrase();
-            vehicleHeaderPhrase.Add(new Chunk(((ReviewItemsViewModel)ViewModel).LabelVehicleTitle, MainHeaderFont));
+            vehicleHeaderPhrase.Add(new Chunk(ViewModel.LabelVehicleTitle, MainHeaderFont));
             PdfPCell cell = new PdfPCell(vehicleHeaderPhrase);
             SetCommonHeaderCellProperties(cell);
             table.AddCell(cell);
 
-            PdfPCell cell0 = new PdfPCell(new Phrase(new Chunk(((ReviewItemsViewModel)ViewModel).LabelMakeTitle, RowTitleFont)));
+            PdfPCell cell0 = new PdfPCell(new Phrase(new Chunk(ViewModel.LabelMakeTitle, RowTitleFont)));
             SetCommonCellProperties(cell0, 30);
             table.AddCell(cell0);
 
@@ -525,7 +522,7 @@ namespace ZenveZa.Droid.Views
             SetCommonCellProperties(cell1, 30);
             table.AddCell(cell1);
 
-            PdfPCell cell2 = new PdfPCell(new Phrase(new Chunk(((ReviewItemsViewModel)ViewModel).LabelModelTitle, RowTitleFont)));
+            PdfPCell cell2 = new PdfPCell(new Phrase(new Chunk(ViewModel.LabelModelTitle, RowTitleFont)));
             SetCommonCellProperties(cell2, 30);
             table.AddCell(cell2);
 
@@ -533,16 +530,16 @@ namespace ZenveZa.Droid.Views
             SetCommonCellProperties(cell3, 30);
             table.AddCell(cell3);
 
-            PdfPCell cell4 = new PdfPCell(new Phrase(new Chunk(((ReviewItemsViewModel)ViewModel).LabelPickupDate, RowTitleFont)));
+            PdfPCell cell4 = new PdfPCell(new Phrase(new Chunk(ViewModel.LabelPickupDate, RowTitleFont)));
             SetCommonCellProperties(cell4, 30);
             table.AddCell(cell4);
 
             PdfPCell cell5 = new PdfPCell(new Phrase(new Chunk(ViewModel.InspectionModel.CarrierInfo.PickUpDate, RowTextFont)));
             SetCommonCellProperties(cell5, 30);
             table.AddCell(cell5);
-            if (ViewModel.InspectionModel.OrderStatus == 0)
+            if (ViewModel.InspectionModel.OrderStatus == (int)InspectionStatus.Pickup)
             {
-                PdfPCell cell6 = new PdfPCell(new Phrase(new Chunk(((ReviewItemsViewModel)ViewModel).LabelEDeliveryDateTitle, RowTitleFont)));
+                PdfPCell cell6 = new PdfPCell(new Phrase(new Chunk(ViewModel.LabelEDeliveryDateTitle, RowTitleFont)));
                 SetCommonCellProperties(cell6, 30);
                 table.AddCell(cell6);
 
@@ -552,7 +549,7 @@ namespace ZenveZa.Droid.Views
             }
             else
             {
-                PdfPCell cell6 = new PdfPCell(new Phrase(new Chunk(((ReviewItemsViewModel)ViewModel).LabelDeliveryTitle, RowTitleFont)));
+                PdfPCell cell6 = new PdfPCell(new Phrase(new Chunk(ViewModel.LabelDeliveryTitle, RowTitleFont)));
                 SetCommonCellProperties(cell6, 30);
                 table.AddCell(cell6);
 
@@ -567,12 +564,12 @@ namespace ZenveZa.Droid.Views
             float lastCellHeight = 0f;
 
 
-            System.Collections.Generic.List<InspectionPhotosTable> Vehicleindex = ViewModel.InspectionModel.VehicleInfo[id].InspectionPhotos;
+            System.Collections.Generic.List<InspectionPhotosTable> vehiclePhotos = ViewModel.InspectionModel.VehicleInfo[id].InspectionPhotos;
             // Photos are ordered by type: all InspectionType 0 first, then InspectionType 1. Other
             // types are left out of the report. The index checks below depend on this order.
-            var orderIdDamagePhotos = Vehicleindex.ToList().Where(i => i.InspectionType == 0).ToList();
-            var orderIdOtherDamagePhotos = Vehicleindex.ToList().Where(i => i.InspectionType == 1).ToList(); 
-            var photos = orderIdDamagePhotos.Concat(orderIdOtherDamagePhotos).ToList();
+            var pickupPhotos = vehiclePhotos.ToList().Where(i => i.InspectionType == (int)InspectionTypes.Pickup).ToList();
+            var deliveryPhotos = vehiclePhotos.ToList().Where(i => i.InspectionType == (int)InspectionTypes.Delivery).ToList(); 
+            var photos = pickupPhotos.Concat(deliveryPhotos).ToList();
 
 
             for (int i = 0; i < photos.Count; i++)
@@ -582,7 +579,7 @@ namespace ZenveZa.Droid.Views
                 SetCommonTableProperties(photoTable);
                 // Every photo item starts on its own page. Notes (CellType 3) stay on the page of
                 // the photo before them.
-                if (photo.CellType != 3)
+                if (photo.CellType != (int)CellType.Note)
                 {
                     pdfdocument.NewPage();
                 }
@@ -593,13 +590,13 @@ namespace ZenveZa.Droid.Views
                     Phrase photosHeaderPhrase = new Phrase();
                     // Statuses 0 and 3 get the initial-inspection heading and status 2 the
                     // delivery heading. Any other status leaves the heading cell empty.
-                    if (ViewModel.InspectionModel.OrderStatus == 0 || ViewModel.InspectionModel.OrderStatus == 3)
+                    if (ViewModel.InspectionModel.OrderStatus == (int)InspectionStatus.Pickup || ViewModel.InspectionModel.OrderStatus == (int)InspectionStatus.Complete)
                     {
-                        photosHeaderPhrase.Add(new Chunk(((ReviewItemsViewModel)ViewModel).PDFLabelInitialInspTitle, MainHeaderFont));
+                        photosHeaderPhrase.Add(new Chunk(ViewModel.PDFLabelInitialInspTitle, MainHeaderFont));
                     }
-                    else if (ViewModel.InspectionModel.OrderStatus == 2)
+                    else if (ViewModel.InspectionModel.OrderStatus == (int)InspectionStatus.Delivery)
                     {
-                        photosHeaderPhrase.Add(new Chunk(((ReviewItemsViewModel)ViewModel).LabelDeliveryTitle, MainHeaderFont));
+                        photosHeaderPhrase.Add(new Chunk(ViewModel.LabelDeliveryTitle, MainHeaderFont));
                     }
                     photoHeaderCell.Phrase = photosHeaderPhrase;
                     SetCommonHeaderCellProperties(photoHeaderCell);
@@ -608,15 +605,15 @@ namespace ZenveZa.Droid.Views
                     photoHeaderCell.PaddingTop = 15f;
                     photoTable.AddCell(photoHeaderCell);
                 }
-                if(ViewModel.InspectionModel.OrderStatus == 3)
+                if(ViewModel.InspectionModel.OrderStatus == (int)InspectionStatus.Complete)
                 {
-                    // For status 3 the list holds damage photos first and then other photos. The
-                    // index equal to the damage count is the first photo of the second group,
+                    // For status 3 the list holds pickup photos first and then delivery photos.
+                    // The index equal to the pickup count is the first photo of the second group,
                     // which gets its own heading.
-                    if(i == orderIdDamagePhotos.Count)
+                    if(i == pickupPhotos.Count)
                     {
                         Phrase photosHeaderPhrase = new Phrase();
-                        photosHeaderPhrase.Add(new Chunk(((ReviewItemsViewModel)ViewModel).LabelDeliveryTitle, MainHeaderFont));
+                        photosHeaderPhrase.Add(new Chunk(ViewModel.LabelDeliveryTitle, MainHeaderFont));
                         PdfPCell photoHeaderCell = new PdfPCell(photosHeaderPhrase);
                         SetCommonHeaderCellProperties(photoHeaderCell);
                         photoHeaderCell.Colspan = 3;
@@ -626,7 +623,7 @@ namespace ZenveZa.Droid.Views
                     }
                 }
 
-                if (photo.CellType == 1 || photo.CellType == 2)
+                if (photo.CellType == (int)CellType.Photo || photo.CellType == (int)CellType.AdditionalPhoto)
                 {
                     if (!string.IsNullOrEmpty(photo.FilePath))
                     {
@@ -638,8 +635,8 @@ namespace ZenveZa.Droid.Views
                         // A photo right after a section header (the first photo, or the first
                         // photo of the second group) gets a shorter location header so the header
                         // and photo together still fit on one page.
-                        photoHeaderCell.FixedHeight = i == orderIdDamagePhotos.Count || i == 0 ? 35 : 50;
-                        photoHeaderCell.PaddingTop =  i == orderIdDamagePhotos.Count || i == 0 ? 9 : 15;
+                        photoHeaderCell.FixedHeight = i == pickupPhotos.Count || i == 0 ? 35 : 50;
+                        photoHeaderCell.PaddingTop =  i == pickupPhotos.Count || i == 0 ? 9 : 15;
                         photoTable.AddCell(photoHeaderCell);
 
                         Image iTextImage; float dateCityRowY;
@@ -679,12 +676,12 @@ namespace ZenveZa.Droid.Views
                             // The Y position is measured from the bottom of the page. Photos after
                             // a section header have a shorter header cell (35 instead of 50), so
                             // the image sits 30 points lower: 190 instead of 220.
-                            dateCityRowY = i == orderIdDamagePhotos.Count || i == 0 ? 190 : 220;
+                            dateCityRowY = i == pickupPhotos.Count || i == 0 ? 190 : 220;
 
                             // When the photo follows a section header and is CellType 2, it is
                             // raised another 50 points. For a portrait photo after the first
                             // header this gives 190 + 50 = 240.
-                            dateCityRowY = photo.CellType == 2 && (i == orderIdDamagePhotos.Count || i == 0) ? dateCityRowY + 50f : dateCityRowY;
+                            dateCityRowY = photo.CellType == (int)CellType.AdditionalPhoto && (i == pickupPhotos.Count || i == 0) ? dateCityRowY + 50f : dateCityRowY;
                             iTextImage.SetAbsolutePosition(pdfdocument.Left, dateCityRowY);
                         }
                         else
@@ -693,16 +690,16 @@ namespace ZenveZa.Droid.Views
                             lastCellHeight = 350f;
                             // Same rule for landscape: 340 after a section header, 370 otherwise,
                             // so the top edge sits at about 340 + 350 = 690 below the header rows.
-                            dateCityRowY = i == orderIdDamagePhotos.Count || i == 0 ? 340 : 370;
+                            dateCityRowY = i == pickupPhotos.Count || i == 0 ? 340 : 370;
 
-                            dateCityRowY = photo.CellType == 2 && (i == orderIdDamagePhotos.Count || i == 0) ? dateCityRowY + 50f : dateCityRowY;
+                            dateCityRowY = photo.CellType == (int)CellType.AdditionalPhoto && (i == pickupPhotos.Count || i == 0) ? dateCityRowY + 50f : dateCityRowY;
                             iTextImage.SetAbsolutePosition(pdfdocument.Left, dateCityRowY);
                         }
 
                         pdfdocument.Add(iTextImage);
                     }
                 }
-                else if (photo.CellType == 3)
+                else if (photo.CellType == (int)CellType.Note)
                 {
                     if (!string.IsNullOrEmpty(photo.Note))
                     {
@@ -720,11 +717,11 @@ namespace ZenveZa.Droid.Views
                     }
                 }
 
-                if (photo.CellType == 1 || photo.CellType == 2)
+                if (photo.CellType == (int)CellType.Photo || photo.CellType == (int)CellType.AdditionalPhoto)
                 {
                     // The spacer is added only when the next item is a note. A note never starts a
                     // new page, so it shares this photo's page.
-                    if (i + 1 < photos.Count && photos[i + 1].CellType == 3)
+                    if (i + 1 < photos.Count && photos[i + 1].CellType == (int)CellType.Note)
                     {
                         PdfPCell photoHeaderCell = new PdfPCell();
                         photoHeaderCell.Border = 0;

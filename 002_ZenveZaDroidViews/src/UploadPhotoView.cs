@@ -31,7 +31,7 @@ namespace ZenveZa.Droid.Views
     /// grid flings.
     /// </summary>
     [Activity(ScreenOrientation = ScreenOrientation.Portrait, WindowSoftInputMode = SoftInput.AdjustResize | SoftInput.StateAlwaysHidden, ConfigurationChanges = Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.ScreenSize)]
-    public class UploadPhotoView : ZenveZa.Droid.Views.BaseView, AdapterView.IOnItemClickListener, IJavaObject, IDisposable, IJavaPeerable, AbsListView.IOnScrollListener
+    public class UploadPhotoView : ZenveZa.Droid.Views.BaseView, AdapterView.IOnItemClickListener, AbsListView.IOnScrollListener
     {
         CustomTextView txt_Stage;
 

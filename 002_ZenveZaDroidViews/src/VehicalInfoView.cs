@@ -80,16 +80,16 @@ namespace ZenveZa.Droid.Views
                 dateDialog = new DatePickerDialog(this, HandleDeliveryDateSet, today.Year, today.Month - 1, today.Day);
                 // This constructor takes years since 1900 and a zero-based month. Time gives the
                 // epoch milliseconds that the picker limit expects.
-                Java.Sql.Date minDate = new Java.Sql.Date(today.Year - 1900, today.Month - 1, today.Day);
-                dateDialog.DatePicker.MaxDate = minDate.Time;
+                Java.Sql.Date maxDate = new Java.Sql.Date(today.Year - 1900, today.Month - 1, today.Day);
+                dateDialog.DatePicker.MaxDate = maxDate.Time;
                 dateDialog.Show();
                 return;
             }
             // Before any pickup is chosen, _datePickUp is still today, so delivery cannot be
             // earlier than today.
             dateDialog = new DatePickerDialog(this, HandleDeliveryDateSet, _datePickUp.Year, _datePickUp.Month - 1, _datePickUp.Day);
-            Java.Sql.Date maxDate = new Java.Sql.Date(_datePickUp.Year - 1900, _datePickUp.Month - 1, _datePickUp.Day);
-            dateDialog.DatePicker.MinDate = maxDate.Time;
+            Java.Sql.Date minDate = new Java.Sql.Date(_datePickUp.Year - 1900, _datePickUp.Month - 1, _datePickUp.Day);
+            dateDialog.DatePicker.MinDate = minDate.Time;
             dateDialog.Show();
         }
 

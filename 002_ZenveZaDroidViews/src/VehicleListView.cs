@@ -18,7 +18,7 @@ using ZenveZa.ViewModels;
 namespace ZenveZa.Droid.Views
 {
     [Activity(ScreenOrientation = ScreenOrientation.Portrait, WindowSoftInputMode = Android.Views.SoftInput.AdjustResize | Android.Views.SoftInput.StateAlwaysHidden, ConfigurationChanges = Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.ScreenSize)]
-    public class VehicleListView : BaseView, AdapterView.IOnItemClickListener, IJavaObject, IDisposable, IJavaPeerable
+    public class VehicleListView : BaseView, AdapterView.IOnItemClickListener
     {
         MvxListView vehiclelist;
         

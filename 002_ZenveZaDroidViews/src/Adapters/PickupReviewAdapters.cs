@@ -63,7 +63,7 @@ namespace ZenveZa.Droid.Views.Adapters
             row.FindViewById<TextView>(Resource.Id.txt_ReviewVehicleName).Text = vehicle.FullVehicleName;
             row.FindViewById<TextView>(Resource.Id.txt_ReviewPickupDate).Text = "Pickup date: " + vehicle.PickupDate;
             // A pickup (status 0) has only the estimated delivery date so far.
-            string deliveryLabel = _viewModel != null && _viewModel.InspectionModel != null && _viewModel.InspectionModel.OrderStatus == 0
+            string deliveryLabel = _viewModel != null && _viewModel.InspectionModel != null && _viewModel.InspectionModel.OrderStatus == (int)InspectionStatus.Pickup
                 ? "Estimated delivery date: "
                 : "Delivery date: ";
             row.FindViewById<TextView>(Resource.Id.txt_ReviewDeliveryDate).Text = deliveryLabel + vehicle.DeliveryDate;

@@ -32,10 +32,10 @@ namespace ZenveZa.Droid.Views.CustomView
 
 		public static Typeface getFontType(Context context, IAttributeSet attrs) {
 
-            // Index 1 of the CustomText styleable holds the font name. It is null when the layout
-            // sets none.
+            // The customFont attribute of the CustomText styleable holds the font name. It is null
+            // when the layout sets none.
             var typedArray = context.ObtainStyledAttributes(attrs, Resource.Styleable.CustomText);
-            var customFont = typedArray.GetString(1);
+            var customFont = typedArray.GetString(Resource.Styleable.CustomText_customFont);
             typedArray.Recycle();
 
             if (fontMedium == null)
