@@ -894,34 +894,7 @@ namespace ZenveZa
 			if (validator.Validate(_allInspectionPhotosModel))
 			{
 				RemoveNavigationMessage();
-				// The vehicle's photo list is reset before rebuilding. In edit mode it is cleared
-				// in place, and when the list is null a new one is made.
-				if (_inspectionModel.IsEditMode == "true" && _inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos != null)
-				{
-					_inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos.Clear();
-				}
-				else if (_inspectionModel.IsEditMode == null || _inspectionModel.IsEditMode == "false")
-				{
-					_inspectionModel.VehicleInfo.Last().InspectionPhotos = new List<InspectionPhotosTable>();
-				}
-				else
-				{
-					_inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos = new List<InspectionPhotosTable>();
-				}
-               
-	            // A copy of the pickup photos is put back first, so delivery rows are appended after
-	            // them and not lost, and never into PickupVehiclePhoto itself.
-	            if(PickupVehiclePhoto != null && PickupVehiclePhoto.Count > 0)
-	            {
-					if (_inspectionModel.IsEditMode == "true")
-                    {
-                        _inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos = PickupVehiclePhoto.ToList();
-                    }
-                    else
-                    {
-                    	_inspectionModel.VehicleInfo.Last().InspectionPhotos = PickupVehiclePhoto.ToList();
-                	}
-               	}
+				ResetVehiclePhotos();
 				AppendAllDeliveryInspectionPhotos(_allInspectionPhotosModel);
                 Mvx.IoCProvider.Resolve<INavigationParameter>().Parameter = _inspectionModel;
                 // For order status 1 with exactly one vehicle, the flow goes to the carrier step;
@@ -949,6 +922,42 @@ namespace ZenveZa
 			}
 		}
 
+		/// <summary>
+		/// Leaves the vehicle's photo list with only a copy of its pickup photos, ready for the
+		/// delivery rows: VehicleInfo[EditItemId] in edit mode, otherwise the last vehicle.
+		/// </summary>
+		void ResetVehiclePhotos()
+		{
+			// The vehicle's photo list is reset before rebuilding. In edit mode it is cleared
+			// in place, and when the list is null a new one is made.
+			if (_inspectionModel.IsEditMode == "true" && _inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos != null)
+			{
+				_inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos.Clear();
+			}
+			else if (_inspectionModel.IsEditMode == null || _inspectionModel.IsEditMode == "false")
+			{
+				_inspectionModel.VehicleInfo.Last().InspectionPhotos = new List<InspectionPhotosTable>();
+			}
+			else
+			{
+				_inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos = new List<InspectionPhotosTable>();
+			}
+
+			// A copy of the pickup photos is put back first, so delivery rows are appended after
+			// them and not lost, and never into PickupVehiclePhoto itself.
+			if (PickupVehiclePhoto != null && PickupVehiclePhoto.Count > 0)
+			{
+				if (_inspectionModel.IsEditMode == "true")
+				{
+					_inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos = PickupVehiclePhoto.ToList();
+				}
+				else
+				{
+					_inspectionModel.VehicleInfo.Last().InspectionPhotos = PickupVehiclePhoto.ToList();
+				}
+			}
+		}
+
 		private ICommand _saveAsDraftCommand;
 		/// <summary>
 		/// Gets the save as draft command.
@@ -971,30 +980,7 @@ namespace ZenveZa
 			// The draft flag also makes GoBack close without the discard prompt.
 			_inspectionModel.SaveAsDraftStatus = (int)DraftStatus.SaveAsDraft;
 
-			if (_inspectionModel.IsEditMode == "true" && _inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos != null)
-			{
-				_inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos.Clear();
-			}
-			else if (_inspectionModel.IsEditMode == null || _inspectionModel.IsEditMode == "false")
-			{
-				_inspectionModel.VehicleInfo.Last().InspectionPhotos = new List<InspectionPhotosTable>();
-			}
-			else 
-			{
-				_inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos = new List<InspectionPhotosTable>();
-			}
-
-			if(PickupVehiclePhoto != null && PickupVehiclePhoto.Count > 0)
-	            {
-					if (_inspectionModel.IsEditMode == "true")
-                    {
-                        _inspectionModel.VehicleInfo[_inspectionModel.EditItemId].InspectionPhotos = PickupVehiclePhoto.ToList();
-                    }
-                    else
-                    {
-                    	_inspectionModel.VehicleInfo.Last().InspectionPhotos = PickupVehiclePhoto.ToList();
-                	}
-               	}
+			ResetVehiclePhotos();
 			AppendAllDeliveryInspectionPhotos(_allInspectionPhotosModel);
 			SaveAsDraftToDatabase(_inspectionModel);
 		}
