@@ -209,11 +209,7 @@ namespace ZenveZa.ViewModels
                 {
                     IsPhotoSelectionCompleted = true;
                 }
-                else if (value != null && deliveryPhotos.Count() >= 12 && _parent != null && _parent.OrderStatus == (int)InspectionStatus.Delivery)
-                {
-                    IsPhotoSelectionCompleted = true;
-                }
-                else if (value != null && deliveryPhotos.Count() >= 12 && _parent != null && _parent.OrderStatus == (int)InspectionStatus.PendingDelivery)
+                else if (value != null && deliveryPhotos.Count() >= 12 && _parent != null && (_parent.OrderStatus == (int)InspectionStatus.Delivery || _parent.OrderStatus == (int)InspectionStatus.PendingDelivery))
                 {
                     IsPhotoSelectionCompleted = true;
                 }
